@@ -1,0 +1,7 @@
+namespace GalneTor {
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    public class LayerLayout {
+    }
+}

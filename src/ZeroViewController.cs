@@ -1,0 +1,8 @@
+using GalneTor;
+
+/// <summary>
+/// View with no behaviour of its own.
+/// </summary>
+public class ZeroViewController : BaseView
+{
+}
