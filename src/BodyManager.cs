@@ -8,7 +8,7 @@ using GalneTor;
 /// Drives one level: optional opening storyboard, optional story, then the bench view, then
 /// completion and map unlock.
 /// </summary>
-public class BodyManager : GalneTor.GamePageManager
+public class BodyManager : GamePageManager
 {
     /// <summary>
     /// Set in Awake so controllers can read it in their Start; the last instance awakened wins.

@@ -578,7 +578,7 @@ public class BodyViewController : BaseView
         kitHeart.MoveOut();
         // Waits for the heart to leave before the full-screen particles.
         yield return new WaitForSeconds(kitHeart.duration);
-        GamePageManager.PlayParticle(EGameParticle.QUANPING);
+        GamePageManager.PlayParticle(EGameParticle.QUANPING, Vector3.zero);
 
         yield return new WaitForSeconds(2f);
         SeletedFunction(true, () =>
@@ -810,7 +810,7 @@ public class BodyViewController : BaseView
         yield return new WaitForSeconds(2f);
         
         kitHeart.MoveOut();
-        GamePageManager.PlayParticle(EGameParticle.QUANPING);
+        GamePageManager.PlayParticle(EGameParticle.QUANPING, Vector3.zero);
         
         yield return new WaitForSeconds(2f);
         SeletedFunction(true, () =>
@@ -1010,7 +1010,7 @@ public class BodyViewController : BaseView
             seqTiaoSheng = null;
         }
         tranShengZi.DOKill();
-        tranShengZi.gameObject.DOKill();
+        DOTween.Kill(tranShengZi.gameObject);
     }
     
     /// <summary>
@@ -1036,7 +1036,7 @@ public class BodyViewController : BaseView
         yield return new WaitForSeconds(2f);
         
         kitHeart.MoveOut();
-        GamePageManager.PlayParticle(EGameParticle.QUANPING);
+        GamePageManager.PlayParticle(EGameParticle.QUANPING, Vector3.zero);
         
         yield return new WaitForSeconds(2f);
         SeletedFunction(true, () =>

@@ -1,6 +1,6 @@
 using UnityEngine;
 using GalneTor;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 using UnityEngine.UI;
 using DG.Tweening;
 

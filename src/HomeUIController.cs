@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using GalneTor;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 using System.Collections;
 using DragonBones;
 

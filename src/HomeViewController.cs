@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using GalneTor;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 using DragonBones;
 /// <summary>
 /// 母页面视图控制类

@@ -61,7 +61,7 @@ public class RateUsPopUp : BasePopUp
         {
             // The close callback fires only when no second step follows; otherwise it is passed on
             // to the new instance.
-            onCloseEvent();
+            onCloseEvent.Invoke();
         }else
         {
             ShowRateusSecond();

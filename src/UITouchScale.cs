@@ -2,7 +2,7 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 [DisallowMultipleComponent]
 public class UITouchScale :MonoBehaviour,IPointerDownHandler,IPointerClickHandler {
     public Transform target;

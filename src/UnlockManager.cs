@@ -1,5 +1,5 @@
 using UnityEngine;
-using GalneTor.GameKit;
+using static GalneTor.GameKit;
 using System;
 using DragonBones;
 /// <summary>

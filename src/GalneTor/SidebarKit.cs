@@ -1,9 +1,7 @@
 using System;
-using GameKit;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using GameKit.Utilities;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 

@@ -64,7 +64,7 @@ namespace GalneTor
 
             curEffectPath = effect;
             if (!string.IsNullOrEmpty(effect))
-                GameKit.AudioManager.Instance.PlayMusic(effect, 1, false, false);
+                AudioManager.Instance.PlayMusic(effect, 1, false, false);
 
             yield return kitLabel.DOTextYield(content, duration, () => { });
 
@@ -106,7 +106,7 @@ namespace GalneTor
 
             curEffectPath = effect;
             if (!string.IsNullOrEmpty(effect))
-                GameKit.AudioManager.Instance.PlayMusic(effect, 1, false, false);
+                AudioManager.Instance.PlayMusic(effect, 1, false, false);
 
             // Tips have no typed text, so the coroutine simply waits for the given duration.
             yield return new WaitForSeconds(duration);
@@ -138,7 +138,7 @@ namespace GalneTor
 
             curEffectPath = effect;
             if (!string.IsNullOrEmpty(effect))
-                GameKit.AudioManager.Instance.PlayMusic(effect, 1, false, false);
+                AudioManager.Instance.PlayMusic(effect, 1, false, false);
 
             yield return kitLabel.DOTextYield(content, duration, () => { });
             if (null != callback) { callback(); }

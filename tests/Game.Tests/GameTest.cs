@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using GalneTor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh engine: no objects, prefs, records or shared data, and the
+/// game's scenes registered as the engine would load them.
+/// </summary>
+public abstract class GameTest {
+    protected GameTest() {
+        EngineHost.Reset();
+        GameData.SharedData.Clear();
+        Scenes.RegisterAll();
+    }
+
+    protected static void RunUntil(Func<bool> done, float maxSeconds = 30f) {
+        Assert.True(EngineHost.RunUntil(done, maxSeconds), "timed out");
+    }
+
+    protected static bool Played(string sound) {
+        return EngineHost.Sounds.Contains(sound);
+    }
+
+    protected static T Find<T>() where T : UnityEngine.Object {
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+}
