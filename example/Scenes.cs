@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using GalneTor;
 using DragonBones;
 
-public static class Scenes {
+public static partial class Scenes {
     /// <summary>
     /// A new object under the parent, with the given components (added in order).
     /// </summary>

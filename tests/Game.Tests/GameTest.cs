@@ -15,6 +15,7 @@ public abstract class GameTest {
         EngineHost.Reset();
         GameData.SharedData.Clear();
         Scenes.RegisterAll();
+        Scenes.RegisterPopups();
     }
 
     protected static void RunUntil(Func<bool> done, float maxSeconds = 30f) {
