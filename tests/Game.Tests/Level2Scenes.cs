@@ -16,12 +16,12 @@ public static partial class Scenes {
     }
 
     /// <summary>A drag tool (UGUIDrag + CollisionTriggerTool) dropped on one target, wired to a hover handler.</summary>
-    static T DragTool<T>(string name, Transform parent, float x, float y, Collider2D target, Action<CollisionTriggerTool> onHover) where T : Component {
+    static UGUIDrag DragTool(string name, Transform parent, float x, float y, Collider2D target, Action<CollisionTriggerTool> onHover) {
         RectTransform rt = At(name, parent, x, y, typeof(Image), typeof(UGUIDrag), typeof(CollisionTriggerTool));
         CollisionTriggerTool tool = rt.GetComponent<CollisionTriggerTool>();
         tool.targets.Add(target);
         tool.onHover.AddListener(t => onHover(t));
-        return rt.GetComponent<T>();
+        return rt.GetComponent<UGUIDrag>();
     }
 
     public static FoodManager Level2() {
@@ -58,18 +58,18 @@ public static partial class Scenes {
         v.tipsGuan = Node("TipsGuan", p1);
         v.tipsGuan.SetActive(false);
         Collider2D toaster = v.kitMianBaoJi.GetComponent<Collider2D>(), plate = v.kitPanelDieZi.GetComponent<Collider2D>();
-        v.dragMianBao1 = DragTool<UGUIDrag>("toast1", p1, -2, -3, toaster, kmb.OnHoverMianBaoJi);
-        v.dragMianBao2 = DragTool<UGUIDrag>("toast2", p1, -1, -3, toaster, kmb.OnHoverMianBaoJi);
+        v.dragMianBao1 = DragTool("toast1", p1, -2, -3, toaster, kmb.OnHoverMianBaoJi);
+        v.dragMianBao2 = DragTool("toast2", p1, -1, -3, toaster, kmb.OnHoverMianBaoJi);
         v.kitMianBao1 = At("InToaster1", p1, -2.2f, 0, typeof(Image), typeof(ActionKit)).GetComponent<ActionKit>();
         v.kitMianBao2 = At("InToaster2", p1, -1.8f, 0, typeof(Image), typeof(ActionKit)).GetComponent<ActionKit>();
         v.kitMianBao1.gameObject.SetActive(false);
         v.kitMianBao2.gameObject.SetActive(false);
-        v.dragMianBaoOK1 = DragTool<UGUIDrag>("ToastOK1", p1, -2.2f, 0, plate, kmb.OnHoverDieZi);
-        v.dragMianBaoOK2 = DragTool<UGUIDrag>("ToastOK2", p1, -1.8f, 0, plate, kmb.OnHoverDieZi);
+        v.dragMianBaoOK1 = DragTool("ToastOK1", p1, -2.2f, 0, plate, kmb.OnHoverDieZi);
+        v.dragMianBaoOK2 = DragTool("ToastOK2", p1, -1.8f, 0, plate, kmb.OnHoverDieZi);
         v.dragMianBaoOK1.GetComponent<Image>().color = v.dragMianBaoOK2.GetComponent<Image>().color = new Color(1, 1, 1, 0);
         Collider2D mouthToast = v.tranColliderToast.GetComponent<Collider2D>();
         foreach (int i in new[] { 1, 2 }) {
-            UGUIDrag cut = DragTool<UGUIDrag>("Sandwich" + i, p1, i, -2, mouthToast, v.OnHoverSanMingZhiAndPlayer);
+            UGUIDrag cut = DragTool("Sandwich" + i, p1, i, -2, mouthToast, v.OnHoverSanMingZhiAndPlayer);
             Transform images = Node("images", cut.transform).transform;
             Node("bite0", images);
             Node("bite1", images);
@@ -85,7 +85,7 @@ public static partial class Scenes {
         v.kitPart3 = At("Part3", p2, 1, -1, typeof(ActionKit)).GetComponent<ActionKit>();
         v.touchZuoGuoZhi = v.kitPart1.gameObject.AddComponent<UITouch>();
         v.touchZuoGuoZhi.onTouchClick.AddListener(v.OnClickZuoGuoZhi);
-        v.dragCupGuoZhi = DragTool<UGUIDrag>("Cup", p2, 1.5f, -3, v.tranColliderCup.GetComponent<Collider2D>(), v.OnHoverGuoZhiAndPlayer);
+        v.dragCupGuoZhi = DragTool("Cup", p2, 1.5f, -3, v.tranColliderCup.GetComponent<Collider2D>(), v.OnHoverGuoZhiAndPlayer);
         v.imgGuoZhi = At("Juice", v.dragCupGuoZhi.transform, 1.5f, -3, typeof(Image)).GetComponent<Image>();
         v.imgGuoZhi.gameObject.SetActive(false);
 

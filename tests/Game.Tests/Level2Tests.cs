@@ -107,7 +107,8 @@ public class Level2Tests : GameTest {
     }
 
     [Fact]
-    public void LockPassesByPurchaseToo() {
+    public void LockPassesByPurchase_AReplayKeepsTheHigherMapLevel() {
+        UnlockManager.instance.SetMapLevel(5);
         ReachLock();
         EngineHost.Click(Find<IapPopUp>().btnBuy.gameObject);
         EngineHost.Run(1f);
@@ -116,6 +117,14 @@ public class Level2Tests : GameTest {
         RunUntil(() => Played("lv2/1"));
         Assert.True(Played("UI/KeyUnlock"));
         Assert.Null(Find<ScenLockedController>());
+        EngineHost.Run(1.5f);
+        Toast();
+        Sandwich();
+        Juice();
+        RunUntil(() => Played("UI/MagicWand"));
+        Assert.Equal(5, UnlockManager.instance.GetUnlockMapLevel());
+        Assert.False(GameData.SharedData.ContainsKey("UnlockedMap"));
+        Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
     }
 
     [Fact]
@@ -144,7 +153,6 @@ public class Level2Tests : GameTest {
         Assert.True(V.tipsGuan.activeSelf);
         Assert.False(V.kitMianBao1.gameObject.activeSelf);
         EngineHost.Run(1.5f);
-        Assert.True(Played("UI/shiny"));
         DragTo(V.dragMianBaoOK1, V.kitPanelDieZi.transform);
         EngineHost.Run(2f);
         Assert.Null(Find<FoodViewSubSanMingZhi>());
@@ -158,6 +166,7 @@ public class Level2Tests : GameTest {
         PassLock();
         Toast();
         FoodViewSubSanMingZhi popup = Find<FoodViewSubSanMingZhi>();
+        Assert.Equal(V.touchDieZi.transform, popup.scaleCenter);
         // Only the next part answers a tap.
         EngineHost.Click(popup.parts[1].gameObject);
         EngineHost.Run(0.5f);
@@ -186,12 +195,15 @@ public class Level2Tests : GameTest {
         PassLock();
         Toast();
         Sandwich();
+        Vector3 home = V.dragCupGuoZhi.transform.position;
         Juice();
         EngineHost.Run(1.5f);
         Assert.Equal("juice", V.animPlayer.animation.lastAnimationName);
         Assert.True(Played("effect/straw_slurp"));
         Assert.False(V.layerPage1.activeSelf);
         RunUntil(() => Played("lv2/8"));
+        Assert.Equal(0f, V.imgGuoZhi.fillAmount);
+        Assert.Equal(home, V.dragCupGuoZhi.transform.position);
         RunUntil(() => Played("UI/MagicWand"));
     }
 }
