@@ -28,7 +28,7 @@ public static partial class Scenes {
         ExerciseViewController view = Add<ExerciseViewController>("View", canvas);
         for (int i = 1; i <= 6; i++) {
             int index = i;
-            Add<UITouch>("Pose" + i, bench.transform).onTouchClick.AddListener(() => view.OnClickBenchTool(index));
+            Node("Pose" + i, bench.transform, typeof(RectTransform), typeof(UITouch)).GetComponent<UITouch>().onTouchClick.AddListener(() => view.OnClickBenchTool(index));
         }
         view.kitModel = Add<ActionKit>("Model", view.transform);
         view.animPlayer = Add<UnityArmatureComponent>("Player", view.kitModel.transform);

@@ -63,17 +63,20 @@ public class Level5Tests : GameTest {
         RunUntil(() => ScenLockedController.Instance == null);
         Assert.True(Played("UI/KeyUnlock"));
         for (int i = 0; i < 12; i++) {
+            // The cheer comes once, a second after the eighth count.
+            Assert.Equal(i > 8 ? 1 : 0, Count("lv5/"));
             Tap(true);
         }
+        Assert.True(manager.uiController.kitMenu.IsOpen);
         RunUntil(() => !manager.uiController.layerBench.activeSelf);
         Assert.Contains("QuanPing", EngineHost.Particles);
-        Assert.Equal(1, Count("lv5/"));
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneStoryEnd"));
         Assert.Equal(6, UnlockManager.instance.GetUnlockMapLevel());
         Assert.Equal(6, GameData.SharedData["UnlockedMap"]);
         Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
         Assert.True(Played("UI/MagicWand") && Played("storyboardend/5"));
         Assert.Contains("LevelFinish", EngineHost.Particles);
+        Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Exception"));
     }
 
     [Fact]
