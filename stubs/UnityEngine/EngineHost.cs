@@ -313,7 +313,7 @@ namespace UnityEngine
             Send<IPointerClickHandler>(target, (x, d) => x.OnPointerClick(d));
             pointer = null; hostTarget = null;
         }
-        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5)
+        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps = 5, float seconds = 0f)
         {
             PointerDown(target, from);
             pointer.dragging = true;
@@ -321,6 +321,7 @@ namespace UnityEngine
             for (int i = 1; i <= steps; i++)
             {
                 var p = Vector2.Lerp(from, to, i / (float)Math.Max(1, steps));
+                if (seconds > 0f) Run(seconds / Math.Max(1, steps));
                 pointer.delta = p - pointer.position; pointer.position = p; Press(p);
                 Send<IDragHandler>(target, (x, d) => x.OnDrag(d));
             }
