@@ -8,7 +8,7 @@ public static partial class Scenes {
 
     /// <summary>
     /// SceneLevel4: DressupManager with its story, the model (a dress TargetNode read from
-    /// StreamingAssets, the makeup slot) and the UI: menu, a bench with one dress tool, and the
+    /// StreamingAssets with its back layer bound, the makeup slot) and the UI: menu, a bench with one dress tool, and the
     /// sidebar list with its done button. The dress icons lv4/icon/dress/1-4 are Resources sprites.
     /// </summary>
     public static DressupManager Level4() {
@@ -29,7 +29,10 @@ public static partial class Scenes {
         dress.imageFormat = Level4Image;
         dress.iconFormat = "lv4/icon/dress/{0}.png";
         dress.keyIndex = ModelInfo.ITEMKEY.DRESS;
-        dress.bindingNodes = new TargetNodeBinding[0];
+        TargetNodeBinding back = Add<TargetNodeBinding>("DressBack", view.layerModel.transform);
+        back.gameObject.AddComponent<Image>();
+        back.imageFormat = "lv4/back/{0}.png";
+        dress.bindingNodes = new[] { back };
 
         DressupUIController ui = manager.uiController = Add<DressupUIController>("UI", canvas);
         ui.kitMenu = Menu(ui.transform);

@@ -13,11 +13,11 @@ public class Level4Tests : GameTest {
         EngineHost.RegisterScene("SceneLevel4", () => Scenes.Level4());
         // The end board's picture holds an "after" slot for the dressed model.
         Scenes.Node("after", Resources.Load<StoryBoardPopup>("StoryBoardEndPopup").bg.transform);
-        // The build's StreamingAssets hold dresses 1 and 2; dress 3 is missing.
-        string dir = Path.Combine(EngineHost.StreamingAssetsPath, "lv4", "dress");
-        Directory.CreateDirectory(dir);
-        File.Delete(Path.Combine(dir, "3.png"));
-        foreach (int i in new[] { 1, 2 }) File.WriteAllBytes(Path.Combine(dir, i + ".png"), new byte[0]);
+        // The build's StreamingAssets hold dresses 1 and 2 with their back layers; dress 3 is missing.
+        foreach (string dir in new[] { "lv4/dress", "lv4/back" }) {
+            Directory.CreateDirectory(Path.Combine(EngineHost.StreamingAssetsPath, dir));
+            foreach (int i in new[] { 1, 2 }) File.WriteAllBytes(Path.Combine(EngineHost.StreamingAssetsPath, dir, i + ".png"), new byte[0]);
+        }
     }
 
     /// <summary>
@@ -84,12 +84,14 @@ public class Level4Tests : GameTest {
         Enter();
         OpenSidebar();
         Assert.False(manager.uiController.layerBench.activeSelf);
+        TargetNodeBinding back = dress.bindingNodes[0];
         ToolIconButton[] icons = manager.uiController.kitSidebar.GetComponentsInChildren<ToolIconButton>(true);
         Assert.Equal(new[] { "Item_reset", "Item_1", "Item_2", "Item_3", "Item_4" }, icons.Select(b => b.name));
         Assert.Equal(new[] { false, false, true, false, true }, icons.Select(b => b.transform.Find("lockImg") != null));
 
         Choose("Item_1");
         Assert.Equal("lv4/dress/1.png", dress.GetComponent<Image>().sprite.texture.name);
+        Assert.Equal("lv4/back/1.png", back.GetComponent<Image>().sprite.texture.name);
         Assert.Equal(1, ModelInfo.Instance.GetInfoInt(ModelInfo.ITEMKEY.DRESS));
         Assert.True(Played("lv4/2") || Played("lv4/3"));
         Assert.NotNull(manager.uiController.layerBench.transform.Find("ToolPanel/ToolDress/[done]"));
@@ -101,10 +103,10 @@ public class Level4Tests : GameTest {
 
         // A missing image hides the item; the reset item restores the default.
         Choose("Item_3");
-        Assert.False(dress.gameObject.activeSelf);
+        Assert.False(dress.gameObject.activeSelf || back.gameObject.activeSelf);
         Assert.Equal(3, ModelInfo.Instance.GetInfoInt(ModelInfo.ITEMKEY.DRESS));
         Choose("Item_reset");
-        Assert.True(dress.gameObject.activeSelf);
+        Assert.True(dress.gameObject.activeSelf && back.gameObject.activeSelf);
         Assert.Equal(1, dress.curIndex);
 
         // The voice plays every third choice, from the later lines after the first.
@@ -114,6 +116,7 @@ public class Level4Tests : GameTest {
 
         EngineHost.Click(manager.uiController.layerSidebar.transform.Find("BtnDone").gameObject);
         RunUntil(() => manager.uiController.layerBench.transform.Find("ToolPanel/ToolDress/[done]").localScale == Vector3.one);
+        Assert.True(manager.uiController.layerBench.activeSelf);
     }
 
     [Fact]
