@@ -14,6 +14,12 @@ public abstract class GameTest {
     protected GameTest() {
         EngineHost.Reset();
         GameData.SharedData.Clear();
+        // LaunchManager sets these statics from its store ids; give each test the defaults again.
+        UnlockManager.full_version = "full_version";
+        UnlockManager.all_content = "all_content";
+        UnlockManager.all_level = "all_level";
+        UnlockManager.no_ads = "no_ads";
+        UnlockManager.currentLv = 1;
         Scenes.RegisterAll();
         Scenes.RegisterPopups();
     }

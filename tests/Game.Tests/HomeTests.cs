@@ -45,7 +45,6 @@ public class HomeTests : GameTest {
         EngineHost.Run(0.3f);
         Assert.True(loading == null && Loading.current == null);
         Assert.Equal(GameKit.STUDIONAME + "home", ModuleManager.Instance.EnteredModules.Last());
-        UnlockManager.full_version = "full_version";
     }
 
     [Fact]
