@@ -148,6 +148,26 @@ namespace DG.Tweening
         }
     }
 
-    // DOTween Pro's path component: the game only reads its transform.
-    public class DOTweenPath : MonoBehaviour { }
+    // DOTween Pro's path component: at Start (autoPlay) its transform moves linearly through the world points wps
+    // over duration, raising onWaypointChange with each waypoint's index as it is reached (0 is the start).
+    public class DOTweenPath : MonoBehaviour
+    {
+        public float duration = 1f;
+        public bool autoPlay = true;
+        public System.Collections.Generic.List<Vector3> wps = new System.Collections.Generic.List<Vector3>();
+        public UnityEngine.Events.UnityEvent<int> onWaypointChange = new UnityEngine.Events.UnityEvent<int>();
+
+        void Start()
+        {
+            if (!autoPlay || wps.Count == 0) return;
+            Sequence s = DOTween.Sequence();
+            for (int i = 0; i < wps.Count; i++)
+            {
+                int k = i + 1;
+                s.Append(transform.DOMove(wps[i], duration / wps.Count).SetEase(Ease.Linear));
+                s.AppendCallback(() => onWaypointChange.Invoke(k));
+            }
+            s.Play();
+        }
+    }
 }
