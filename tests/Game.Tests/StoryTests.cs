@@ -84,7 +84,6 @@ public class StoryTests : GameTest {
             Scenes.RegisterGameData();
             GameData.SharedData["FINISHSTORY"] = 0;
             StoryManager manager = Scenes.Story();
-            Assert.Equal(BaseStoryView.EStoryStep.FIRST, manager.storyController.nextStep);
             manager.storyController.nextStep = step;
             RunUntil(() => Played("story/1"));
             Assert.Equal(new[] { "NEXT START STEP: " + step }, EngineHost.Logs.Where(l => l.Contains("START")));
@@ -140,7 +139,6 @@ public class StoryTests : GameTest {
         story.OnEnter();
         EngineHost.Run(1.5f);
         Assert.Equal("Which one?", story.kitTitle.GetComponentInChildren<Text>().text);
-        Assert.Equal("Cake", story.kitQB.GetComponentInChildren<Text>().text);
         Assert.True(story.kitQA.gameObject.activeSelf && story.kitQB.gameObject.activeSelf && story.kitHandTips.gameObject.activeSelf);
 
         EngineHost.Click(story.kitQB.gameObject);

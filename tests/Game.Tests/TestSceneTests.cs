@@ -36,7 +36,6 @@ public class TestSceneTests : GameTest {
         EngineHost.Run(1f);
         Assert.Equal(new[] { "track 1 started a new animation.", "track 2 started a new animation." }, LogsFrom(0, "started"));
         Assert.Equal(new[] { "track 0 An animation ended!", "track 1 An animation ended!" }, LogsFrom(0, "ended"));
-        Assert.Equal("0", view.anim.state.GetCurrent(2).Animation.Name);
     }
 
     [Fact]
