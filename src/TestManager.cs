@@ -48,7 +48,7 @@ public class TestManager : GamePageManager
 
     public void OnSceneEnd()
     {
-        // Loads SceneLevel7 at once; the loading layer stays one second after the next page removes it.
+        // Loads SceneLevel7 with a one second delay before switching.
         var lo = Loading.Create("SceneLevel7");
         lo.nextDelay = 1;
     }
