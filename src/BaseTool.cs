@@ -32,6 +32,17 @@ public class BaseTool : MonoBehaviour, IPointerClickHandler {
     }
 
     /// <summary>
+    /// Whoever turns the tool back on (BenchTool.SetTouchEnable), its own input stays off while it is locked.
+    /// </summary>
+    void OnEnable() {
+        if (IsLocked) SetToolInput(false);
+    }
+
+    void Update() {
+        if (IsLocked) SetToolInput(false);
+    }
+
+    /// <summary>
     /// A tap on a locked tool opens the video popup (Video) or the purchase popup (Iap).
     /// </summary>
     public void OnPointerClick(PointerEventData eventData) {
