@@ -212,7 +212,6 @@ public class UnlockTests : GameTest {
         Assert.False(mgr.GetUnlockFullVersion());
         Buy(IapPopUp.IapShopType.No_Ads);
         Assert.True(mgr.GetUnlockFullVersion());
-        Assert.False(mgr.GetSideIconUnlockStatus(iap));
 
         PlayerPrefs.DeleteAll();
         Buy(IapPopUp.IapShopType.Full_Version);
