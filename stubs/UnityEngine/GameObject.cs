@@ -53,6 +53,11 @@ namespace UnityEngine
                 return nt;
             }
             var c = (Component)Activator.CreateInstance(t, true);
+            // As Unity's serializer does, a serialized UnityEvent field is never null.
+            for (var bt = t; bt != null && bt != typeof(MonoBehaviour); bt = bt.BaseType)
+                foreach (var f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
             c.go = this; components.Add(c);
             if (c is MonoBehaviour mb) EngineHost.behaviours.Add(mb);
             if (c is Behaviour b && activeInHierarchy) b.RefreshState(true);
