@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using GalneTor;
 using Xunit;
 
@@ -48,5 +49,55 @@ public class Level1Tests : GameTest {
         RunUntil(() => Played("storyboardend/1"));
         Assert.NotNull(GameObject.Find("StoryBoardEndPopup"));
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneMap"));
+    }
+
+    /// <summary>
+    /// Taps a bench tool, waits for the white fade and the tips, taps the tips button and waits out the counter.
+    /// </summary>
+    static BodyViewController Pick(BodyManager m, string tool, int tipIndex) {
+        BodyViewController v = m.viewController;
+        EngineHost.Click(GameObject.Find(tool));
+        Image fade = GameObject.Find("TransitionFade").GetComponent<Image>();
+        Assert.Equal((Color.white.r, Color.white.g, Color.white.b), (fade.color.r, fade.color.g, fade.color.b));
+        RunUntil(() => v.layerTips.activeSelf);
+        Assert.True(v.rtTranTips.GetChild(tipIndex).gameObject.activeSelf);
+        EngineHost.Click(v.btnTips.gameObject);
+        Assert.False(v.layerTips.activeSelf);
+        RunUntil(() => !v.layerCounter.activeSelf);
+        Assert.Equal(new[] { "counter/2", "counter/1", "counter/0" }, EngineHost.Sounds.Where(x => x.StartsWith("counter/")).ToArray());
+        EngineHost.Run(0.1f);
+        return v;
+    }
+
+    static void BackAtBenchWithTool(BodyManager m, string tool) {
+        RunUntil(() => Done(m, tool) && m.uiController.layerBench.transform.Find("Tools/" + tool + "/[done]").localScale == Vector3.one);
+        Assert.Contains("QuanPing", EngineHost.Particles);
+        Assert.True(Played("UI/magic"));
+        Assert.True(m.uiController.layerBench.activeSelf);
+        Assert.Equal("moren_huxidonghua", m.viewController.animPlayer.animation.lastAnimationName);
+    }
+
+    [Fact]
+    public void TreadmillCountsAlternateTapsUntilDone() {
+        BodyManager m = StartAtBench();
+        EngineHost.AnimationLengths["run"] = 0.2f;
+        BodyViewController v = Pick(m, "ToolPaoBu", 0);
+        Assert.True(v.btnLeft.gameObject.activeSelf);
+        EngineHost.Click(v.btnRight.gameObject);
+        EngineHost.Run(0.3f);
+        Assert.Equal("run_huxidonghua", v.animPlayer.animation.lastAnimationName);
+        Assert.False(Played("effect/running"));
+        EngineHost.Click(v.btnLeft.gameObject);
+        EngineHost.Click(v.btnLeft.gameObject);
+        Assert.Equal("run", v.animPlayer.animation.lastAnimationName);
+        EngineHost.Run(0.5f);
+        Assert.Equal(1f / 50, v.proHeart.fillAmount, 3);
+        for (int i = 1; i < 50; i++) {
+            EngineHost.Click((i % 2 == 1 ? v.btnRight : v.btnLeft).gameObject);
+            EngineHost.Run(0.12f);
+        }
+        Assert.Equal(1f, v.proHeart.fillAmount, 3);
+        Assert.True(Played("effect/running"));
+        BackAtBenchWithTool(m, "ToolPaoBu");
     }
 }
