@@ -75,6 +75,7 @@ public class Level1Tests : GameTest {
         Assert.True(Played("UI/magic"));
         Assert.True(m.uiController.layerBench.activeSelf);
         Assert.Equal("moren_huxidonghua", m.viewController.animPlayer.animation.lastAnimationName);
+        Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -99,5 +100,40 @@ public class Level1Tests : GameTest {
         Assert.Equal(1f, v.proHeart.fillAmount, 3);
         Assert.True(Played("effect/running"));
         BackAtBenchWithTool(m, "ToolPaoBu");
+    }
+
+    /// <summary>
+    /// Presses on the model, holds for the given seconds and releases.
+    /// </summary>
+    static void Lift(float hold) {
+        Vector3 at = Camera.main.WorldToScreenPoint(Vector3.zero);
+        EngineHost.SetMouse(at, true);
+        EngineHost.Run(hold);
+        EngineHost.SetMouse(at, false);
+        EngineHost.Run(1.2f);
+    }
+
+    [Fact]
+    public void DumbbellCountsReleasesInsideTheWindow() {
+        BodyManager m = StartAtBench();
+        EngineHost.AnimationLengths["ju_ya_ling"] = 1.5f;
+        BodyViewController v = Pick(m, "ToolYaLing", 1);
+        Lift(1f); // lift at 0.25 s: too early, nothing counts
+        Assert.Equal("yaling_huxidonghua", v.animPlayer.animation.lastAnimationName);
+        Lift(4.6f); // past the top, hovering: released, the dumbbell is lowered
+        Assert.Equal("ju_ya_ling_fangxia", v.animPlayer.animation.lastAnimationName);
+        Assert.Equal(0f, v.proHeart.fillAmount);
+        Assert.False(Played("lv1/9") || Played("lv1/10"));
+        Lift(2.6f); // 0.65 s: perfect
+        Assert.True(Played("lv1/9") && !Played("lv1/10"));
+        Assert.Equal("yaling_huxidonghua", v.animPlayer.animation.lastAnimationName);
+        Lift(1.9f); // 0.475 s: good
+        Assert.True(Played("lv1/10"));
+        Assert.Equal(2f / 15, v.proHeart.fillAmount, 3);
+        for (int i = 2; i < 15; i++) {
+            Lift(2f);
+        }
+        Assert.Equal(1f, v.proHeart.fillAmount, 3);
+        BackAtBenchWithTool(m, "ToolYaLing");
     }
 }
