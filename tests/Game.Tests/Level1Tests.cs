@@ -175,4 +175,35 @@ public class Level1Tests : GameTest {
         Assert.Equal(1f, v.proHeart.fillAmount, 3);
         BackAtBenchWithTool(m, "ToolTiaoSheng");
     }
+
+    [Fact]
+    public void BenchToolsGetBadgesAndCheckTheirPrerequisite() {
+        BodyManager m = StartAtBench();
+        BenchTool run = GameObject.Find("ToolPaoBu").GetComponent<BenchTool>();
+        BenchTool lift = GameObject.Find("ToolYaLing").GetComponent<BenchTool>();
+        lift.preDoneTool = run;
+        float y = run.transform.localPosition.y;
+        Assert.False(lift.CheckPreDoneTool());
+        Assert.False(lift.CheckPreDoneTool());
+        Assert.NotNull(GameObject.Find("BlockLayer2"));
+        EngineHost.Run(0.1f);
+        Assert.True(run.transform.localPosition.y > y);
+        EngineHost.Run(0.5f);
+        Assert.Equal(y, run.transform.localPosition.y, 3);
+        Assert.Null(GameObject.Find("BlockLayer2"));
+
+        m.uiController.SetToolDone("ToolPaoBu");
+        Transform badge = run.transform.Find("[done]");
+        Assert.Equal(Vector3.zero, badge.localScale);
+        RunUntil(() => badge.localScale == Vector3.one);
+        Assert.True(Played("UI/star_shine"));
+        Assert.Contains("Together", EngineHost.Particles);
+        Assert.True(lift.CheckPreDoneTool());
+        m.uiController.SetToolDone("ToolYaLing");
+        EngineHost.Run(3f);
+        Assert.True(m.uiController.IsToolDone("ToolYaLing"));
+        Assert.False(Played("lv1/11"));
+        m.uiController.SetToolDone("ToolTiaoSheng");
+        RunUntil(() => Played("lv1/11"));
+    }
 }
