@@ -84,6 +84,7 @@ public class BodyViewController : BaseView
 
     // 跳绳
     Sequence seqTiaoSheng;
+    Coroutine clickTips;
     
     #region 公共入口方法
     
@@ -364,7 +365,7 @@ public class BodyViewController : BaseView
     {
         // Hides any pending hand hint as soon as the player taps, so the hint never points at a
         // button while the character is already running.
-        StopCoroutine(OnShowClickTips(0f));
+        if (clickTips != null) StopCoroutine(clickTips);
         uiController.HideHandTip();
         
         // The two buttons must be tapped alternately: tapping left enables only right, and tapping
@@ -405,7 +406,7 @@ public class BodyViewController : BaseView
     /// </summary>
     void PlayRunAnim()
     {
-        StopCoroutine(OnShowClickTips(0f));
+        if (clickTips != null) StopCoroutine(clickTips);
         uiController.HideHandTip();
         
         if (playedCount < maxCountPaoBu && runCount > 0)
@@ -455,8 +456,8 @@ public class BodyViewController : BaseView
     
     void ShowClickTips(float delay = 0f)
     {
-        StopCoroutine(OnShowClickTips(delay));
-        StartCoroutine(OnShowClickTips(delay));
+        if (clickTips != null) StopCoroutine(clickTips);
+        clickTips = StartCoroutine(OnShowClickTips(delay));
     }
 
     IEnumerator OnShowClickTips(float delay = 0f)

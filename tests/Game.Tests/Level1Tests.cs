@@ -93,10 +93,15 @@ public class Level1Tests : GameTest {
         Assert.Equal("run", v.animPlayer.animation.lastAnimationName);
         EngineHost.Run(0.5f);
         Assert.Equal(1f / 50, v.proHeart.fillAmount, 3);
+        bool hinted = false;
         for (int i = 1; i < 50; i++) {
             EngineHost.Click((i % 2 == 1 ? v.btnRight : v.btnLeft).gameObject);
-            EngineHost.Run(0.12f);
+            for (int f = 0; f < 7; f++) {
+                EngineHost.Step(1f / 60);
+                hinted |= m.uiController.itemHandTip.gameObject.activeSelf;
+            }
         }
+        Assert.False(hinted); // no hint while the player keeps running
         Assert.Equal(1f, v.proHeart.fillAmount, 3);
         Assert.True(Played("effect/running"));
         BackAtBenchWithTool(m, "ToolPaoBu");
