@@ -47,7 +47,9 @@ public class Level1Tests : GameTest {
         Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
         Assert.Contains("LevelFinish", EngineHost.Particles);
         RunUntil(() => Played("storyboardend/1"));
-        Assert.NotNull(GameObject.Find("StoryBoardEndPopup"));
+        GameObject end = GameObject.Find("StoryBoardEndPopup");
+        RunUntil(() => Loading.current != null);
+        Assert.Equal(Vector3.one, end.transform.localScale); // kept open until the map loads
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneMap"));
     }
 
@@ -183,7 +185,9 @@ public class Level1Tests : GameTest {
 
     [Fact]
     public void BenchToolsGetBadgesAndCheckTheirPrerequisite() {
+        Scenes.Prefab("PresentPopup", typeof(Animator), typeof(PresentPopupController)).GetComponent<Animator>().enabled = false;
         BodyManager m = StartAtBench();
+        m.showPresentPopup = true;
         BenchTool run = GameObject.Find("ToolPaoBu").GetComponent<BenchTool>();
         BenchTool lift = GameObject.Find("ToolYaLing").GetComponent<BenchTool>();
         lift.preDoneTool = run;
@@ -210,5 +214,7 @@ public class Level1Tests : GameTest {
         Assert.False(Played("lv1/11"));
         m.uiController.SetToolDone("ToolTiaoSheng");
         RunUntil(() => Played("lv1/11"));
+        RunUntil(() => Find<PresentPopupController>() != null && Find<PresentPopupController>().GetComponent<Animator>().enabled);
+        Assert.DoesNotContain("SceneMap", EngineHost.ScenesLoaded);
     }
 }
