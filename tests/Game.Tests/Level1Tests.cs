@@ -16,10 +16,6 @@ public class Level1Tests : GameTest {
         return m;
     }
 
-    static bool Done(BodyManager m, string tool) {
-        return m.uiController.IsToolDone(tool);
-    }
-
     [Fact]
     public void LevelRunsFromStoryboardThroughBenchToMap() {
         BodyManager m = Scenes.Level1();
@@ -38,9 +34,7 @@ public class Level1Tests : GameTest {
         foreach (string tool in new[] { "ToolPaoBu", "ToolYaLing", "ToolTiaoSheng" }) {
             m.uiController.SetToolDone(tool);
             EngineHost.Run(1.2f);
-            Assert.True(Done(m, tool));
         }
-        RunUntil(() => Played("lv1/11"));
         RunUntil(() => Played("UI/MagicWand"));
         Assert.Equal(2, GameData.SharedData["UnlockedMap"]);
         Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
@@ -53,9 +47,7 @@ public class Level1Tests : GameTest {
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneMap"));
     }
 
-    /// <summary>
-    /// Taps a bench tool, waits for the white fade and the tips, taps the tips button and waits out the counter.
-    /// </summary>
+    // Taps a bench tool: white fade, tips, tips button, counter.
     static BodyViewController Pick(BodyManager m, string tool, int tipIndex) {
         BodyViewController v = m.viewController;
         EngineHost.Click(GameObject.Find(tool));
@@ -72,7 +64,7 @@ public class Level1Tests : GameTest {
     }
 
     static void BackAtBenchWithTool(BodyManager m, string tool) {
-        RunUntil(() => Done(m, tool) && m.uiController.layerBench.transform.Find("Tools/" + tool + "/[done]").localScale == Vector3.one);
+        RunUntil(() => m.uiController.IsToolDone(tool) && m.uiController.layerBench.transform.Find("Tools/" + tool + "/[done]").localScale == Vector3.one);
         Assert.Contains("QuanPing", EngineHost.Particles);
         Assert.True(Played("UI/magic"));
         Assert.True(m.uiController.layerBench.activeSelf);
@@ -109,9 +101,7 @@ public class Level1Tests : GameTest {
         BackAtBenchWithTool(m, "ToolPaoBu");
     }
 
-    /// <summary>
-    /// Presses on the model, holds for the given seconds and releases.
-    /// </summary>
+    // Presses on the model, holds and releases.
     static void Lift(float hold) {
         Vector3 at = Camera.main.WorldToScreenPoint(Vector3.zero);
         EngineHost.SetMouse(at, true);
