@@ -77,7 +77,7 @@ public class MakeupViewController : BaseView
 		itemMask.transform.localScale = Vector3.one * 2.72f;
         GameObject model = GameData.Instance.CloneObject(layerModel, ModelInfo.CLONE_MODEL_PLAYER, false);
         // Clone is taken out of the registry at once; the returned object is owned by the caller.
-        GameData.Instance.RemoveObject(ModelInfo.CLONE_MODEL_PLAYER);
+        GameData.Instance.RemoveObject(ModelInfo.CLONE_MODEL_PLAYER, false);
         itemTowel.SetActive(true);
         itemHair.SetActive(false);
         itemMask.transform.localScale = Vector3.one * 10.0f;
@@ -134,7 +134,7 @@ public class MakeupViewController : BaseView
         if (null != makeup)
         {
             GameObject clone = GameData.Instance.CloneObject(makeup, ModelInfo.CLONE_MODEL_MAKEUP, true);
-            GameData.Instance.RemoveObject(ModelInfo.CLONE_MODEL_MAKEUP);
+            GameData.Instance.RemoveObject(ModelInfo.CLONE_MODEL_MAKEUP, false);
             // The clone is retained only after a further frame, after the registry entry under the
             // same key was removed the step before.
             yield return new WaitForEndOfFrame();
@@ -782,9 +782,9 @@ public class MakeupViewController : BaseView
         // The stored lipstick layer is taken out of the registry and used as the left copy; the
         // right is a fresh clone of it.
         layerLipstickL = GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK);
-        GameData.Instance.RemoveObject(ModelInfo.CLONE_LAYER_LIPSTICK);
+        GameData.Instance.RemoveObject(ModelInfo.CLONE_LAYER_LIPSTICK, false);
         layerLipstickR = GameData.Instance.CloneObject(layerLipstickL, ModelInfo.CLONE_LAYER_LIPSTICK, false);
-        GameData.Instance.RemoveObject(ModelInfo.CLONE_LAYER_LIPSTICK);
+        GameData.Instance.RemoveObject(ModelInfo.CLONE_LAYER_LIPSTICK, false);
         if (null != layerLipstickL)
         {
             Transform lipstick = layerLipstickL.transform;

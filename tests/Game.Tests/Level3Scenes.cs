@@ -1,0 +1,214 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using GalneTor;
+
+/// <summary>
+/// SceneLevel3 (makeup) and the popups it opens, as the engine would load them.
+/// </summary>
+public static partial class Scenes {
+    /// <summary>
+    /// Sets a serialized field the inspector would set, private ones too.
+    /// </summary>
+    public static void Set(object o, string field, object value) {
+        for (Type t = o.GetType(); t != null; t = t.BaseType) {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new ArgumentException(field);
+    }
+
+    public static BoxCollider2D Spot(string name, Transform parent, float x, float y) {
+        BoxCollider2D col = Add<BoxCollider2D>(name, parent);
+        col.transform.position = new Vector3(x, y, 0);
+        return col;
+    }
+
+    /// <summary>
+    /// A bench item at (x, -4); with hover, a CollisionTriggerTool over the targets calling hover.
+    /// </summary>
+    static GameObject Tool(string name, Transform panel, float x, Action<CollisionTriggerTool> hover, params Collider2D[] targets) {
+        GameObject go = Node(name, panel, typeof(RectTransform), typeof(Image));
+        go.transform.position = new Vector3(x, -4, 0);
+        Set(go.AddComponent<BenchTool>(), "doneAnimImmediately", true);
+        go.AddComponent<UGUIDrag>();
+        if (hover != null) {
+            CollisionTriggerTool tool = go.AddComponent<CollisionTriggerTool>();
+            tool.targets.AddRange(targets);
+            tool.onHover.AddListener(t => hover(t));
+        }
+        return go;
+    }
+
+    static GameObject Bench(string name, Transform parent) {
+        GameObject bench = Node(name, parent, typeof(RectTransform), typeof(ActionKit), typeof(BenchKit));
+        Set(bench.GetComponent<BenchKit>(), "toolPanel", Node("Tools", bench.transform, typeof(RectTransform)));
+        bench.SetActive(false);
+        return bench;
+    }
+
+    static SpriteRenderer Sprite(string name, Transform parent, float alpha = 1f) {
+        SpriteRenderer sr = Add<SpriteRenderer>(name, parent);
+        sr.color = new Color(1, 1, 1, alpha);
+        return sr;
+    }
+
+    public static MakeupManager Level3() {
+        Transform root = Root("SceneLevel3");
+        Transform canvas = Canvas(root);
+        MakeupManager manager = Add<MakeupManager>("MakeupManager", root);
+        manager.levelfinishParticle = Add<ParticleSystem>("LevelFinish", root);
+        manager.togetherParticle = Add<ParticleSystem>("Together", root);
+        manager.quanpingParticle = Add<ParticleSystem>("Quanping", root);
+        MakeupStoryController story = Add<MakeupStoryController>("Story", root);
+        MakeupViewController view = Add<MakeupViewController>("View", root);
+        MakeupUIController ui = Add<MakeupUIController>("UI", canvas);
+        manager.storyController = story;
+        manager.viewController = view;
+        manager.uiController = ui;
+        ui.kitMenu = Menu(ui.transform);
+        ui.layerSidebar = Node("LayerSidebar", ui.transform, typeof(RectTransform), typeof(ActionKit));
+        ui.layerSidebar.SetActive(false);
+        ui.kitSidebar = Node("Sidebar", ui.layerSidebar.transform, typeof(RectTransform), typeof(ScrollRect)).AddComponent<SidebarKit>();
+        ui.layerBench = ui.benchFirst = Bench("LayerBench", ui.transform);
+        ui.benchSecond = Bench("LayerMakeup", ui.transform);
+
+        // The model: brows, acne, lip hair, mask, freckles and eyes, with their drop spots.
+        Transform model = Node("LayerModel", view.transform, typeof(ActionKit)).transform;
+        view.layerModel = model.gameObject;
+        view.kitModel = model.GetComponent<ActionKit>();
+        Node("LayerMakeup", model, typeof(PreloadKit));
+        view.itemTowel = Sprite("Towel", model).gameObject;
+        view.itemHair = Node("Hair", model);
+        view.itemMask = Node("MaskItem", model);
+        view.item_stencils = new[] { Sprite("Stencil", model) };
+        view.arrowLeft = Node("ArrowLeft", model);
+        view.arrowRight = Node("ArrowRight", model);
+        Collider2D[] brows = new Collider2D[6];
+        view.zaMeiMaoLeft = new GameObject[3];
+        view.zaMeiMaoRight = new GameObject[3];
+        for (int i = 0; i < 6; i++) {
+            SpriteRenderer b = Sprite("Brow" + i, model);
+            brows[i] = Spot("collider_brow" + i, b.transform, -1.5f + i * 0.6f, 3f);
+            (i < 3 ? view.zaMeiMaoLeft : view.zaMeiMaoRight)[i % 3] = b.gameObject;
+        }
+        view.kitTuoPan = Add<ActionKit>("TuoPan", model);
+        view.kitTuoPanYaTao = Add<ActionKit>("TuoPanYaTao", model);
+        BoxCollider2D tray = Spot("collider_tuopan", model, 2.5f, 0f);
+        view.imgMeiMaoJiaNormal = Add<Image>("Normal", ui.transform);
+        view.imgMeiMaoJiaHold = Add<Image>("Hold", ui.transform);
+        view.acnes = new[] { Spot("Acne", model, 0.5f, 1.5f).gameObject };
+        view.spriteChunMao = Sprite("ChunMao", model);
+        view.spriteChunMaoMiLa = Sprite("ChunMaoMiLa", model, 0f);
+        BoxCollider2D lip = Spot("collider_lip", model, 0f, 0.5f);
+        view.tranChunMaoTiePanel = Node("TiePanel", model).transform;
+        Node("Tie0", view.tranChunMaoTiePanel);
+        Node("Tie1", view.tranChunMaoTiePanel);
+        view.spriteMask = Sprite("FaceMask", model, 0f);
+        BoxCollider2D face = Spot("collider_face", model, 0f, 2f);
+        view.kitClock = Add<ActionKit>("Clock", model);
+        Add<ActionKit>("Digit", view.kitClock.transform);
+        SpriteRenderer tao = Sprite("YaTao", model);
+        BoxCollider2D teeth = Spot("collider_teeth", tao.transform, -1f, 0f);
+        view.spriteQueBan = Sprite("QueBan", model);
+        BoxCollider2D cheek = Spot("collider_cheek", model, 1f, 1f);
+        view.layerEyeShadow = Node("EyeShadow", model).transform;
+        BoxCollider2D eye = Spot("collider_eye", model, -1f, 2.5f);
+
+        // The first bench: tweezers, acne, wax (two steps), face mask (two steps), and a lipstick
+        // tool that opens the sidebar. ToolMiLa and ToolMianMo are plain items, swapped for their
+        // second step.
+        Transform first = ui.benchFirst.transform.Find("Tools");
+        GameObject brow = Tool("ToolMeiMaoJia", first, -3f, view.OnHoverMeiMaoJia, tray);
+        brow.GetComponent<CollisionTriggerTool>().targets.AddRange(brows);
+        brow.GetComponent<CollisionTriggerTool>().onDragStart.AddListener(view.OnToolMeiMaoJiaStart);
+        brow.GetComponent<CollisionTriggerTool>().onDragEnd.AddListener(view.OnToolMeiMaoJiaEnd);
+        Tool("ToolDouDou", first, -2f, view.OnHoverAcne, view.acnes[0].GetComponent<Collider2D>());
+        Node("ToolMiLa", first, typeof(RectTransform), typeof(UGUIDrag), typeof(CollisionTriggerTool)).transform.position = new Vector3(-1, -4, 0);
+        first.Find("ToolMiLa").GetComponent<CollisionTriggerTool>().targets.Add(lip);
+        first.Find("ToolMiLa").GetComponent<CollisionTriggerTool>().onHover.AddListener(view.OnHoverChunMaoMiLa);
+        Tool("ToolMiLa2", first, -1f, view.OnHoverChunMaoMiLaTie, lip).SetActive(false);
+        Node("ToolMianMo", first, typeof(RectTransform), typeof(UGUIDrag), typeof(CollisionTriggerTool)).transform.position = new Vector3(0, -4, 0);
+        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().targets.Add(face);
+        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onHover.AddListener(view.OnHoverMianMo);
+        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onDragStart.AddListener(view.OnHoverMianMoStart);
+        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onDragEnd.AddListener(view.OnHoverMianMoEnd);
+        Tool("ToolMianMo2", first, 0f, view.OnHoverMianMo2, face).SetActive(false);
+        foreach (string lipName in new[] { "ToolLip", "LipDiy1" }) {
+            Tool(lipName, first, lipName == "ToolLip" ? 1f : 2f, null).AddComponent<SidebarData>();
+        }
+
+        // The second bench: the clip, powder and eye shadow.
+        Transform second = ui.benchSecond.transform.Find("Tools");
+        CollisionTriggerTool clip = Tool("ToolYaTaoJia", second, -2f, view.OnHoverYaTaoJia, teeth, tray).GetComponent<CollisionTriggerTool>();
+        clip.onDragStart.AddListener(view.OnToolYaTaoJiaStart);
+        clip.onDragEnd.AddListener(view.OnToolYaTaoJiaEnd);
+        Tool("ToolSanFen", second, -1f, view.OnHoverQueBan, cheek);
+        Tool("ToolYanYing", second, 0f, view.OnHoverEyeShadow, eye);
+        root.gameObject.SetActive(true);
+        return manager;
+    }
+
+    /// <summary>
+    /// AcnePopup: the glass to tap, the hand hint (two poses), the spot and its squeeze animation.
+    /// </summary>
+    public static void RegisterAcnePopup() {
+        AcnePopup popup = Prefab("AcnePopup", typeof(AcnePopup)).GetComponent<AcnePopup>();
+        UITouchScale glass = Add<UITouchScale>("Glass", popup.transform);
+        glass.onTouchClick = new UnityEvent();
+        popup.glass = glass.transform;
+        popup.hand = Node("Hand", popup.transform).transform;
+        Node("Up", popup.hand);
+        Node("Down", popup.hand).SetActive(false);
+        popup.acne = Node("Acne", popup.transform).transform;
+        popup.animAcne = Add<Animator>("Squeeze", popup.acne);
+        popup.animAcne.gameObject.SetActive(false);
+        popup.kitClose = Add<ActionKit>("BtnClose", popup.transform);
+    }
+
+    /// <summary>
+    /// EyeShadowPopup: the colour sidebar (icons eyeshadow/1..3 and a reset item), the painter and
+    /// a decoration container in the layer kept on close, and a close button.
+    /// </summary>
+    public static void RegisterEyeShadowPopup() {
+        GameObject go = Prefab("EyeShadowPopup", typeof(EyeShadowPopupController), typeof(EyeShadowPopupUIController));
+        EyeShadowPopupController popup = go.GetComponent<EyeShadowPopupController>();
+        EyeShadowPopupUIController ui = go.GetComponent<EyeShadowPopupUIController>();
+        ui.kitSidebar = Node("Sidebar", go.transform, typeof(RectTransform), typeof(ScrollRect)).AddComponent<SidebarKit>();
+        popup.layerEyeShadow = Node("LayerEyeShadow", go.transform);
+        popup.painter = Add<RenderTexturePainter>("Painter", popup.layerEyeShadow.transform);
+        popup.painter.canvasMat = new Material((Shader)null);
+        popup.decorationContainer = Node("Decorations", popup.layerEyeShadow.transform).transform;
+        Spot("Sticker", popup.decorationContainer, 3f, 3f);
+        TargetNode node = Add<TargetNode>("ColourNode", go.transform);
+        node.iconFormat = "eyeshadow/{0}.png";
+        for (int i = 1; i <= 3; i++) {
+            Sprite icon = UnityEngine.Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
+            icon.name = i.ToString();
+            EngineHost.RegisterResource("eyeshadow/" + i, icon);
+        }
+        popup.firstData = Add<SidebarData>("ToolColour", go.transform);
+        popup.firstData.targetNode = node;
+        popup.firstData.spriteReset = UnityEngine.Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
+        popup.firstData.spriteReset.name = "reset";
+        popup.firstData.template = Node("Template", go.transform, typeof(RectTransform), typeof(ToolIconButton)).transform;
+        Node("Icon", popup.firstData.template, typeof(RectTransform), typeof(Image));
+        node.OnResetState.AddListener(() => popup.OnResetTargetNode(popup.firstData));
+        Add<UITouch>("BtnClose", go.transform).onTouchClick.AddListener(popup.Close);
+    }
+}
+
+public static partial class Scenes {
+    /// <summary>
+    /// Level 3's popups, and the end storyboard's "after" slot where the styled model goes.
+    /// </summary>
+    public static void RegisterLevel3() {
+        RegisterAcnePopup();
+        RegisterEyeShadowPopup();
+        StoryBoardPopup end = Resources.Load<GameObject>("StoryBoardEndPopup").GetComponent<StoryBoardPopup>();
+        Node("after", end.bg.transform, typeof(RectTransform), typeof(Mask), typeof(Image));
+        EngineHost.RegisterScene("SceneLevel3", () => Level3());
+    }
+}
