@@ -46,6 +46,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     private bool dragging;
     private bool dragged;
     private Vector3 cachePosition;
+    private Vector3 defaultPosition;
     private Vector3 grabOffset;
     private Transform homeParent;
     private int homeSibling;
@@ -54,6 +55,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     void Awake() {
         if (!dragTarget) dragTarget = GetComponent<RectTransform>();
         if (!triggerPos) triggerPos = dragTarget;
+        defaultPosition = dragTarget.localPosition;
         SetDefalutCachePosition();
     }
 
@@ -69,11 +71,11 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     }
 
     /// <summary>
-    /// Takes the tool's current place (local to its parent) as the place BackPosition returns to.
-    /// The first drag also takes it, as the tool rests at home then.
+    /// Makes the default place (local to its parent) the place BackPosition returns to. The default
+    /// is taken at the first drag, as the tool rests at home then.
     /// </summary>
     public void SetDefalutCachePosition() {
-        cachePosition = dragTarget.localPosition;
+        cachePosition = defaultPosition;
     }
 
     /// <summary>
@@ -97,6 +99,7 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         if (!enabled || !touchEnable || dragging || null != backTween) return;
         if (!dragged) {
             dragged = true;
+            defaultPosition = dragTarget.localPosition;
             SetDefalutCachePosition();
         }
         dragging = true;

@@ -117,8 +117,8 @@ public static partial class Scenes {
         view.layerEyeShadow = Node("EyeShadow", model).transform;
         BoxCollider2D eye = Spot("collider_eye", model, -1f, 2.5f);
 
-        // The first bench: tweezers, acne, wax (two steps), face mask (two steps), and a lipstick
-        // tool that opens the sidebar. ToolMiLa and ToolMianMo are plain items, swapped for their
+        // The first bench: tweezers, acne, wax (two steps), face mask (two steps), lipstick tools
+        // that open the sidebar, the clip and the powder. ToolMiLa and ToolMianMo are plain items, swapped for their
         // second step.
         Transform first = ui.benchFirst.transform.Find("Tools");
         GameObject brow = Tool("ToolMeiMaoJia", first, -3f, view.OnHoverMeiMaoJia, tray);
@@ -140,13 +140,13 @@ public static partial class Scenes {
             Tool(lipName, first, lipName == "ToolLip" ? 1f : 2f, null).AddComponent<SidebarData>();
         }
 
-        // The second bench: the clip, powder and eye shadow.
-        Transform second = ui.benchSecond.transform.Find("Tools");
-        CollisionTriggerTool clip = Tool("ToolYaTaoJia", second, -2f, view.OnHoverYaTaoJia, teeth, tray).GetComponent<CollisionTriggerTool>();
+        CollisionTriggerTool clip = Tool("ToolYaTaoJia", first, 3f, view.OnHoverYaTaoJia, teeth, tray).GetComponent<CollisionTriggerTool>();
         clip.onDragStart.AddListener(view.OnToolYaTaoJiaStart);
         clip.onDragEnd.AddListener(view.OnToolYaTaoJiaEnd);
-        Tool("ToolSanFen", second, -1f, view.OnHoverQueBan, cheek);
-        Tool("ToolYanYing", second, 0f, view.OnHoverEyeShadow, eye);
+        Tool("ToolSanFen", first, -3.5f, view.OnHoverQueBan, cheek);
+
+        // The second bench: the eye shadow.
+        Tool("ToolYanYing", ui.benchSecond.transform.Find("Tools"), 0f, view.OnHoverEyeShadow, eye);
         root.gameObject.SetActive(true);
         return manager;
     }

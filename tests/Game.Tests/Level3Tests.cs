@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using GalneTor;
@@ -66,5 +67,112 @@ public class Level3Tests : GameTest {
         Assert.NotEmpty(m.viewController.layerModel.GetComponentsInChildren<PreloadKit>(true));
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneMap"));
         Assert.NotNull(GameData.Instance.GetObject(ModelInfo.CLONE_MODEL_MAKEUP));
+    }
+
+    static Vector2 Screen(Vector3 world) {
+        return Camera.main.WorldToScreenPoint(world);
+    }
+
+    static Vector3 At(MakeupViewController v, string path) {
+        return v.layerModel.transform.Find(path).position;
+    }
+
+    static GameObject Item(MakeupUIController ui, string name) {
+        return ui.layerBench.GetComponent<BenchKit>().GetItem(name);
+    }
+
+    /// <summary>
+    /// Drags the tool from where it is to the world point and lets the frames run.
+    /// </summary>
+    static void DropAt(GameObject tool, Vector3 world, float wait = 0.6f) {
+        EngineHost.Drag(tool, Screen(tool.transform.position), Screen(world));
+        EngineHost.Run(wait);
+    }
+
+    static void DropUntil(GameObject tool, Vector3 world, Func<bool> done) {
+        for (int i = 0; i < 15 && !done(); i++) {
+            DropAt(tool, world, 0.1f);
+        }
+        RunUntil(done);
+    }
+
+    [Fact]
+    public void TweezersPluckSixBrowsOntoTheTrayAndADropElsewhereReturns() {
+        MakeupManager m = StartLevel();
+        MakeupViewController v = m.viewController;
+        GameObject tweezers = Item(m.uiController, "ToolMeiMaoJia");
+        Vector3 home = tweezers.transform.position;
+        DropAt(tweezers, new Vector3(3f, -1f, 0));
+        Assert.Equal(home, tweezers.transform.position);
+        Vector3[] brows = Enumerable.Range(0, 6).Select(i => At(v, "Brow" + i + "/collider_brow" + i)).ToArray();
+        foreach (Vector3 brow in brows) {
+            DropAt(tweezers, brow);
+            Assert.True(v.imgMeiMaoJiaHold.gameObject.activeSelf);
+            DropAt(tweezers, At(v, "collider_tuopan"));
+        }
+        RunUntil(() => Tool(m.uiController, "ToolMeiMaoJia").IsDone);
+        Assert.Equal(6, v.kitTuoPan.transform.childCount);
+        Assert.True(Played("effect/tape") && (Played("lv3/4") || Played("lv3/5")));
+        Assert.Equal(home, tweezers.transform.position);
+        Assert.False(v.arrowLeft.activeSelf || v.arrowRight.activeSelf);
+    }
+
+    [Fact]
+    public void AcneToolOpensThePopupWhereATapSqueezesTheSpot() {
+        MakeupManager m = StartLevel();
+        GameObject tool = Item(m.uiController, "ToolDouDou");
+        DropAt(tool, m.viewController.acnes[0].transform.position, 1f);
+        AcnePopup popup = Find<AcnePopup>();
+        Assert.Same(m.viewController.acnes[0].transform, popup.scaleCenter);
+        Assert.False(tool.activeSelf);
+        EngineHost.Click(popup.glass.gameObject);
+        Assert.True(Played("effect/pimple_squezz"));
+        Assert.True(popup.animAcne.gameObject.activeSelf);
+        RunUntil(() => Tool(m.uiController, "ToolDouDou").IsDone);
+        Assert.Contains(EngineHost.Sounds, s => s == "effect/acne/12" || s == "effect/acne/ouch" || s == "effect/acne/ow");
+        Assert.True(tool.activeSelf);
+        Assert.False(m.viewController.acnes[0].activeSelf);
+        EngineHost.Run(0.5f);
+        Assert.Null(Find<AcnePopup>());
+    }
+
+    [Fact]
+    public void WaxMaskClipAndPowderEachMarkTheirBenchTool() {
+        MakeupManager m = StartLevel();
+        MakeupUIController ui = m.uiController;
+        MakeupViewController v = m.viewController;
+        DropUntil(Item(ui, "ToolMiLa"), At(v, "collider_lip"), () => Item(ui, "ToolMiLa2").activeSelf);
+        Assert.False(Item(ui, "ToolMiLa").activeSelf);
+        Assert.Equal(1f, v.spriteChunMaoMiLa.color.a);
+        DropAt(Item(ui, "ToolMiLa2"), At(v, "collider_lip"));
+        RunUntil(() => Tool(ui, "ToolMiLa2").IsDone);
+        Assert.False(v.spriteChunMao.gameObject.activeSelf);
+
+        DropUntil(Item(ui, "ToolMianMo"), At(v, "collider_face"), () => Item(ui, "ToolMianMo2").activeSelf);
+        Assert.True(Played("effect/ticking"));
+        DropUntil(Item(ui, "ToolMianMo2"), At(v, "collider_face"), () => Tool(ui, "ToolMianMo2").IsDone);
+        Assert.Equal(0f, v.spriteMask.color.a);
+
+        GameObject clip = Item(ui, "ToolYaTaoJia");
+        DropAt(clip, At(v, "YaTao/collider_teeth"));
+        DropAt(clip, At(v, "collider_tuopan"));
+        RunUntil(() => Tool(ui, "ToolYaTaoJia").IsDone);
+        Assert.True(Played("effect/scale"));
+        Assert.Equal(v.kitTuoPanYaTao.transform, v.layerModel.transform.Find("TuoPanYaTao/YaTao").parent);
+
+        DropUntil(Item(ui, "ToolSanFen"), At(v, "collider_cheek"), () => Tool(ui, "ToolSanFen").IsDone);
+        Assert.Equal(0f, v.spriteQueBan.color.a);
+        Assert.False(ui.layerSidebar.activeSelf);
+    }
+
+    [Fact]
+    public void ASidebarToolDroppedOffTargetOpensTheSidebarExceptTheLipCase() {
+        MakeupManager m = StartLevel();
+        MakeupUIController ui = m.uiController;
+        DropAt(Item(ui, "LipDiy1"), Vector3.zero, 1f);
+        Assert.False(ui.layerSidebar.activeSelf);
+        DropAt(Item(ui, "ToolLip"), Vector3.zero, 1f);
+        Assert.True(ui.layerSidebar.activeSelf);
+        Assert.False(ui.benchFirst.activeSelf);
     }
 }
