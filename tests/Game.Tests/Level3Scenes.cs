@@ -195,7 +195,10 @@ public static partial class Scenes {
         popup.firstData.spriteReset.name = "reset";
         popup.firstData.template = Node("Template", go.transform, typeof(RectTransform), typeof(ToolIconButton)).transform;
         Node("Icon", popup.firstData.template, typeof(RectTransform), typeof(Image));
-        node.OnResetState.AddListener(() => popup.OnResetTargetNode(popup.firstData));
+        ResetTargetNodeCall call = node.gameObject.AddComponent<ResetTargetNodeCall>();
+        call.popup = popup;
+        call.data = popup.firstData;
+        node.OnResetState.AddListener(call.Invoke);
         Add<UITouch>("BtnClose", go.transform).onTouchClick.AddListener(popup.Close);
     }
 }
@@ -210,5 +213,18 @@ public static partial class Scenes {
         StoryBoardPopup end = Resources.Load<GameObject>("StoryBoardEndPopup").GetComponent<StoryBoardPopup>();
         Node("after", end.bg.transform, typeof(RectTransform), typeof(Mask), typeof(Image));
         EngineHost.RegisterScene("SceneLevel3", () => Level3());
+    }
+}
+
+/// <summary>
+/// The inspector's persistent call with an object argument: TargetNode's reset calls
+/// OnResetTargetNode(data) on the popup.
+/// </summary>
+public class ResetTargetNodeCall : MonoBehaviour {
+    public EyeShadowPopupController popup;
+    public SidebarData data;
+
+    public void Invoke() {
+        popup.OnResetTargetNode(data);
     }
 }

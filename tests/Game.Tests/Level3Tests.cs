@@ -175,4 +175,59 @@ public class Level3Tests : GameTest {
         Assert.True(ui.layerSidebar.activeSelf);
         Assert.False(ui.benchFirst.activeSelf);
     }
+
+    static GameObject Icon(EyeShadowPopupController popup, string name) {
+        return popup.GetComponentsInChildren<ToolIconButton>().First(b => b.name == name).gameObject;
+    }
+
+    static void Paint(Vector3 world, Vector3 to) {
+        EngineHost.SetMouse(Screen(world), true);
+        EngineHost.Run(0.1f);
+        EngineHost.SetMouse(Screen(to), true);
+        EngineHost.Run(0.1f);
+        EngineHost.SetMouse(Screen(to), false);
+        EngineHost.Run(0.1f);
+    }
+
+    [Fact]
+    public void EyeShadowPopupPaintsInSidebarColoursAndPutsTheLayerOnBothEyes() {
+        MakeupManager m = StartLevel();
+        MakeupUIController ui = m.uiController;
+        DoneAll(ui);
+        RunUntil(() => Played("lv3/8"));
+        EngineHost.Run(1f);
+        DropAt(Item(ui, "ToolYanYing"), At(m.viewController, "collider_eye"));
+        Assert.True(Played("lv3/9"));
+        EyeShadowPopupController popup = Find<EyeShadowPopupController>();
+        EngineHost.Run(1.5f);
+        Assert.Equal(4, popup.GetComponentsInChildren<ToolIconButton>().Count(b => b.name.StartsWith("Item_")));
+        Assert.NotNull(Icon(popup, "Item_2").transform.Find("lockImg"));
+        Assert.Null(Icon(popup, "Item_3").transform.Find("lockImg"));
+        Assert.Equal((Color)new Color32(255, 31, 42, 255), popup.painter.penColor);
+
+        EngineHost.Click(Icon(popup, "Item_3"));
+        Assert.Equal((Color)new Color32(66, 53, 251, 255), popup.painter.penColor);
+        EngineHost.Click(Icon(popup, "Item_2"));
+        Assert.True(Played("UI/button_common"));
+        Assert.Equal((Color)new Color32(66, 53, 251, 255), popup.painter.penColor);
+        Paint(popup.painter.transform.position, popup.painter.transform.position + Vector3.right);
+        Assert.True(popup.painter.CoveredShare() > 0f);
+        EngineHost.Click(Icon(popup, "Item_reset"));
+        Assert.Equal(0f, popup.painter.CoveredShare());
+        Assert.Equal((Color)new Color32(255, 31, 42, 255), popup.painter.penColor);
+        Paint(popup.painter.transform.position, popup.painter.transform.position + Vector3.up);
+
+        GameObject layer = popup.layerEyeShadow;
+        EngineHost.Click(popup.transform.Find("BtnClose").gameObject);
+        RunUntil(() => Tool(ui, "ToolYanYing").IsDone);
+        EngineHost.Run(0.5f);
+        Transform eyes = m.viewController.layerEyeShadow;
+        Assert.Equal(2, eyes.childCount);
+        Assert.Same(layer.transform, eyes.GetChild(0));
+        Assert.True(layer.GetComponentInChildren<RenderTexturePainter>().CoveredShare() > 0f);
+        Assert.NotNull(eyes.GetChild(1).GetComponentInChildren<RenderTexturePainter>());
+        Assert.False(layer.GetComponentInChildren<Collider2D>().enabled);
+        Assert.Contains(EngineHost.Particles, p => p.StartsWith("Together") && p != "Together");
+        Assert.Null(GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
+    }
 }
