@@ -230,4 +230,97 @@ public class Level3Tests : GameTest {
         Assert.Contains(EngineHost.Particles, p => p.StartsWith("Together") && p != "Together");
         Assert.Null(GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
     }
+
+    /// <summary>
+    /// Presses the mouse at the first point, moves through the others frame by frame, releases.
+    /// </summary>
+    static void MouseDrag(params Vector3[] path) {
+        foreach (Vector3 p in path) {
+            EngineHost.SetMouse(Screen(p), true);
+            EngineHost.Step(1 / 60f);
+        }
+        EngineHost.SetMouse(Screen(path[path.Length - 1]), false);
+        EngineHost.Run(0.5f);
+    }
+
+    static Vector3[] Sweep(Vector3 from, Vector3 centre) {
+        var path = new System.Collections.Generic.List<Vector3> { from };
+        for (float y = -0.4f; y <= 0.41f; y += 0.2f) {
+            path.Add(centre + new Vector3(-0.5f, y));
+            path.Add(centre + new Vector3(0.5f, y));
+        }
+        return path.ToArray();
+    }
+
+    static T DragTool<T>(string name, Vector3 at) where T : Component {
+        GameObject go = Scenes.Node(name, null, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SpriteDrag));
+        go.transform.position = at;
+        return go.AddComponent<T>();
+    }
+
+    [Fact]
+    public void ScribbleCompletesOnlyWhenEveryPainterReachesTheRate() {
+        var painters = new[] { Vector3.zero, new Vector3(0, 2) }.Select(p => {
+            GameObject go = Scenes.Node("Painter", null, typeof(RenderTexturePainter), typeof(PaintCompleteChecker));
+            go.transform.position = p;
+            go.GetComponent<RenderTexturePainter>().canvasSize = Vector2.one;
+            return go.GetComponent<RenderTexturePainter>();
+        }).ToArray();
+        Vector3 home = new Vector3(2, -2);
+        SpriteScribbleTool tool = DragTool<SpriteScribbleTool>("Brush", home);
+        tool.painters = painters;
+        float progress = 0;
+        int completed = 0;
+        tool.onProgress = p => progress = p;
+        tool.onComplete = () => completed++;
+        EngineHost.Step(1 / 60f);
+
+        MouseDrag(Sweep(home, Vector3.zero));
+        Assert.Equal(1f, painters[0].GetComponent<PaintCompleteChecker>().Progress);
+        Assert.Equal(0, completed);
+        Assert.InRange(progress, 0.55f, 0.65f);
+        MouseDrag(tool.transform.position, new Vector3(0, 1.6f), new Vector3(0.2f, 2f));
+        Assert.Equal(0, completed);
+        Assert.True(painters[1].GetComponent<PaintCompleteChecker>().Progress < tool.checkOverRate);
+
+        MouseDrag(Sweep(tool.transform.position, new Vector3(0, 2)));
+        Assert.Equal(1, completed);
+        Assert.Equal(home, tool.transform.position);
+        Assert.False(tool.GetComponent<SpriteDrag>().canDrag);
+    }
+
+    [Fact]
+    public void FoamCoversTheCheckPointsToTheRateThenWashesClean() {
+        ScribbleCheckData data = ScriptableObject.CreateInstance<ScribbleCheckData>();
+        data.checkPoints.AddRange(new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) });
+        data.gridSize = new Vector2(50, 50);
+        Vector3 home = new Vector3(2, -2);
+        SpriteFoamTool tool = DragTool<SpriteFoamTool>("Sponge", home);
+        tool.checkData = data;
+        tool.addFoamCompleteRate = 0.75f;
+        tool.foamPrefab = new GameObject("Foam").transform;
+        tool.foamAddContainer = new GameObject("Foams").transform;
+        tool.addFoamSoundPath = "effect/foam";
+        float progress = 0;
+        int completed = 0;
+        tool.onProgress = p => progress = p;
+        tool.onComplete = () => completed++;
+        EngineHost.Step(1 / 60f);
+
+        MouseDrag(home, new Vector3(0, 0), new Vector3(1, 0));
+        Assert.Equal(2, tool.foamAddContainer.childCount);
+        Assert.Equal(0.75f, progress);
+        Assert.Equal(0, completed);
+        Assert.True(Played("effect/foam"));
+        MouseDrag(tool.transform.position, new Vector3(0, 1), new Vector3(1, 1));
+        Assert.Equal(3, tool.foamAddContainer.childCount);
+        Assert.Equal(1, completed);
+        Assert.Equal(home, tool.transform.position);
+        Assert.False(tool.IsCleanOver());
+        foreach (Vector2 p in data.checkPoints) {
+            tool.RemoveFoam(p, 0.3f);
+        }
+        Assert.True(tool.IsCleanOver());
+        Assert.Equal(1f, progress);
+    }
 }
