@@ -27,18 +27,24 @@ public static partial class Scenes {
     }
 
     /// <summary>
-    /// A bench item at (x, -4); with hover, a CollisionTriggerTool over the targets calling hover.
+    /// A bench tool (an item with BenchTool) at (x, -4).
     /// </summary>
     static GameObject Tool(string name, Transform panel, float x, Action<CollisionTriggerTool> hover, params Collider2D[] targets) {
-        GameObject go = Node(name, panel, typeof(RectTransform), typeof(Image));
-        go.transform.position = new Vector3(x, -4, 0);
+        GameObject go = Item(name, panel, x, hover, targets);
         Set(go.AddComponent<BenchTool>(), "doneAnimImmediately", true);
-        go.AddComponent<UGUIDrag>();
+        return go;
+    }
+
+    /// <summary>
+    /// A bench item at (x, -4); with hover, a CollisionTriggerTool over the targets calling hover.
+    /// </summary>
+    static GameObject Item(string name, Transform panel, float x, Action<CollisionTriggerTool> hover = null, params Collider2D[] targets) {
+        GameObject go = Node(name, panel, typeof(RectTransform), typeof(Image), typeof(UGUIDrag));
+        go.transform.position = new Vector3(x, -4, 0);
         if (hover != null) {
-            CollisionTriggerTool tool = go.AddComponent<CollisionTriggerTool>();
-            tool.targets.AddRange(targets);
-            tool.onHover.AddListener(t => hover(t));
+            go.AddComponent<CollisionTriggerTool>().onHover.AddListener(t => hover(t));
         }
+        if (targets.Length > 0) go.GetComponent<CollisionTriggerTool>().targets.AddRange(targets);
         return go;
     }
 
@@ -126,15 +132,11 @@ public static partial class Scenes {
         brow.GetComponent<CollisionTriggerTool>().onDragStart.AddListener(view.OnToolMeiMaoJiaStart);
         brow.GetComponent<CollisionTriggerTool>().onDragEnd.AddListener(view.OnToolMeiMaoJiaEnd);
         Tool("ToolDouDou", first, -2f, view.OnHoverAcne, view.acnes[0].GetComponent<Collider2D>());
-        Node("ToolMiLa", first, typeof(RectTransform), typeof(UGUIDrag), typeof(CollisionTriggerTool)).transform.position = new Vector3(-1, -4, 0);
-        first.Find("ToolMiLa").GetComponent<CollisionTriggerTool>().targets.Add(lip);
-        first.Find("ToolMiLa").GetComponent<CollisionTriggerTool>().onHover.AddListener(view.OnHoverChunMaoMiLa);
+        Item("ToolMiLa", first, -1f, view.OnHoverChunMaoMiLa, lip);
         Tool("ToolMiLa2", first, -1f, view.OnHoverChunMaoMiLaTie, lip).SetActive(false);
-        Node("ToolMianMo", first, typeof(RectTransform), typeof(UGUIDrag), typeof(CollisionTriggerTool)).transform.position = new Vector3(0, -4, 0);
-        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().targets.Add(face);
-        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onHover.AddListener(view.OnHoverMianMo);
-        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onDragStart.AddListener(view.OnHoverMianMoStart);
-        first.Find("ToolMianMo").GetComponent<CollisionTriggerTool>().onDragEnd.AddListener(view.OnHoverMianMoEnd);
+        CollisionTriggerTool mask = Item("ToolMianMo", first, 0f, view.OnHoverMianMo, face).GetComponent<CollisionTriggerTool>();
+        mask.onDragStart.AddListener(view.OnHoverMianMoStart);
+        mask.onDragEnd.AddListener(view.OnHoverMianMoEnd);
         Tool("ToolMianMo2", first, 0f, view.OnHoverMianMo2, face).SetActive(false);
         foreach (string lipName in new[] { "ToolLip", "LipDiy1" }) {
             Tool(lipName, first, lipName == "ToolLip" ? 1f : 2f, null).AddComponent<SidebarData>();

@@ -81,9 +81,6 @@ public class Level3Tests : GameTest {
         return ui.layerBench.GetComponent<BenchKit>().GetItem(name);
     }
 
-    /// <summary>
-    /// Drags the tool from where it is to the world point and lets the frames run.
-    /// </summary>
     static void DropAt(GameObject tool, Vector3 world, float wait = 0.6f) {
         EngineHost.Drag(tool, Screen(tool.transform.position), Screen(world));
         EngineHost.Run(wait);
@@ -231,9 +228,7 @@ public class Level3Tests : GameTest {
         Assert.Null(GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
     }
 
-    /// <summary>
-    /// Presses the mouse at the first point, moves through the others frame by frame, releases.
-    /// </summary>
+    // Presses the mouse at the first point, moves through the others a frame each, releases.
     static void MouseDrag(params Vector3[] path) {
         foreach (Vector3 p in path) {
             EngineHost.SetMouse(Screen(p), true);
