@@ -55,7 +55,7 @@ public static partial class Scenes {
         return bench;
     }
 
-    static SpriteRenderer Sprite(string name, Transform parent, float alpha = 1f) {
+    static SpriteRenderer SpriteItem(string name, Transform parent, float alpha = 1f) {
         SpriteRenderer sr = Add<SpriteRenderer>(name, parent);
         sr.color = new Color(1, 1, 1, alpha);
         return sr;
@@ -86,17 +86,17 @@ public static partial class Scenes {
         view.layerModel = model.gameObject;
         view.kitModel = model.GetComponent<ActionKit>();
         Node("LayerMakeup", model, typeof(PreloadKit));
-        view.itemTowel = Sprite("Towel", model).gameObject;
+        view.itemTowel = SpriteItem("Towel", model).gameObject;
         view.itemHair = Node("Hair", model);
         view.itemMask = Node("MaskItem", model);
-        view.item_stencils = new[] { Sprite("Stencil", model) };
+        view.item_stencils = new[] { SpriteItem("Stencil", model) };
         view.arrowLeft = Node("ArrowLeft", model);
         view.arrowRight = Node("ArrowRight", model);
         Collider2D[] brows = new Collider2D[6];
         view.zaMeiMaoLeft = new GameObject[3];
         view.zaMeiMaoRight = new GameObject[3];
         for (int i = 0; i < 6; i++) {
-            SpriteRenderer b = Sprite("Brow" + i, model);
+            SpriteRenderer b = SpriteItem("Brow" + i, model);
             brows[i] = Spot("collider_brow" + i, b.transform, -1.5f + i * 0.6f, 3f);
             (i < 3 ? view.zaMeiMaoLeft : view.zaMeiMaoRight)[i % 3] = b.gameObject;
         }
@@ -106,19 +106,19 @@ public static partial class Scenes {
         view.imgMeiMaoJiaNormal = Add<Image>("Normal", ui.transform);
         view.imgMeiMaoJiaHold = Add<Image>("Hold", ui.transform);
         view.acnes = new[] { Spot("Acne", model, 0.5f, 1.5f).gameObject };
-        view.spriteChunMao = Sprite("ChunMao", model);
-        view.spriteChunMaoMiLa = Sprite("ChunMaoMiLa", model, 0f);
+        view.spriteChunMao = SpriteItem("ChunMao", model);
+        view.spriteChunMaoMiLa = SpriteItem("ChunMaoMiLa", model, 0f);
         BoxCollider2D lip = Spot("collider_lip", model, 0f, 0.5f);
         view.tranChunMaoTiePanel = Node("TiePanel", model).transform;
         Node("Tie0", view.tranChunMaoTiePanel);
         Node("Tie1", view.tranChunMaoTiePanel);
-        view.spriteMask = Sprite("FaceMask", model, 0f);
+        view.spriteMask = SpriteItem("FaceMask", model, 0f);
         BoxCollider2D face = Spot("collider_face", model, 0f, 2f);
         view.kitClock = Add<ActionKit>("Clock", model);
         Add<ActionKit>("Digit", view.kitClock.transform);
-        SpriteRenderer tao = Sprite("YaTao", model);
+        SpriteRenderer tao = SpriteItem("YaTao", model);
         BoxCollider2D teeth = Spot("collider_teeth", tao.transform, -1f, 0f);
-        view.spriteQueBan = Sprite("QueBan", model);
+        view.spriteQueBan = SpriteItem("QueBan", model);
         BoxCollider2D cheek = Spot("collider_cheek", model, 1f, 1f);
         view.layerEyeShadow = Node("EyeShadow", model).transform;
         BoxCollider2D eye = Spot("collider_eye", model, -1f, 2.5f);
