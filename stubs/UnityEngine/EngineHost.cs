@@ -265,7 +265,7 @@ namespace UnityEngine
         }
 
         // ---- input ----
-        public static void SetMouse(Vector3 screenPos, bool pressed) { Input.nextPos = screenPos; Input.nextPressed = pressed; }
+        public static void SetMouse(Vector3 screenPos, bool pressed, int touches = 1) { Input.nextPos = screenPos; Input.nextPressed = pressed; Input.touches = touches; }
         public static void SetKey(KeyCode k, bool down) { if (down) Input.held.Add(k); else Input.held.Remove(k); }
 
         static PointerEventData pointer;

@@ -120,6 +120,7 @@ namespace UnityEngine
     {
         internal static Vector3 pos, nextPos;
         internal static bool pressed, prevPressed, nextPressed;
+        internal static int touches = 1;
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static HashSet<KeyCode> heldFrame = new HashSet<KeyCode>(), prevHeld = new HashSet<KeyCode>();
         internal static void BeginFrame()
@@ -129,14 +130,14 @@ namespace UnityEngine
         }
         internal static void ResetAll()
         {
-            pos = nextPos = Vector3.zero; pressed = prevPressed = nextPressed = false;
+            pos = nextPos = Vector3.zero; pressed = prevPressed = nextPressed = false; touches = 1;
             held.Clear(); heldFrame.Clear(); prevHeld.Clear(); multiTouchEnabled = true;
         }
         public static Vector3 mousePosition => pos;
         public static bool GetMouseButton(int button) => button == 0 && pressed;
         public static bool GetMouseButtonDown(int button) => button == 0 && pressed && !prevPressed;
         public static bool GetMouseButtonUp(int button) => button == 0 && !pressed && prevPressed;
-        public static int touchCount => pressed ? 1 : 0;
+        public static int touchCount => pressed ? touches : 0;
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool GetKey(KeyCode k) => heldFrame.Contains(k);
         public static bool GetKeyDown(KeyCode k) => heldFrame.Contains(k) && !prevHeld.Contains(k);

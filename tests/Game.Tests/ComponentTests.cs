@@ -149,6 +149,10 @@ public class ComponentTests : GameTest {
         }
         Assert.Equal(2, EngineHost.Sounds.Count);
         Assert.InRange(max, 1.05f, 1.0701f);
+        Mouse(384, 512, false);
+        EngineHost.SetMouse(new Vector3(384, 512, 0), true, 2);
+        EngineHost.Step(1f / 60f);
+        Assert.Equal(2, EngineHost.Sounds.Count);
         EngineHost.Run(0.5f);
         Assert.Equal(Vector3.one, go.transform.localScale);
         Image panel = Scenes.Add<Image>("Panel", Scenes.Canvas(null));
