@@ -186,11 +186,7 @@ public static partial class Scenes {
         Spot("Sticker", popup.decorationContainer, 3f, 3f);
         TargetNode node = Add<TargetNode>("ColourNode", go.transform);
         node.iconFormat = "eyeshadow/{0}.png";
-        for (int i = 1; i <= 3; i++) {
-            Sprite icon = UnityEngine.Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
-            icon.name = i.ToString();
-            EngineHost.RegisterResource("eyeshadow/" + i, icon);
-        }
+        Icons("eyeshadow/", 3);
         popup.firstData = Add<SidebarData>("ToolColour", go.transform);
         popup.firstData.targetNode = node;
         popup.firstData.spriteReset = UnityEngine.Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
@@ -201,7 +197,34 @@ public static partial class Scenes {
         call.popup = popup;
         call.data = popup.firstData;
         node.OnResetState.AddListener(call.Invoke);
+        ui.layerSidebar = ui.kitSidebar.gameObject;
+        // The decoration sidebar (icon sticker/1, opened by BtnDecoration): a tap adds a sticker
+        // (prefab, image from StreamingAssets) to the container, whose update is wired to
+        // OnUpdateDecotations; EyeArea is the UI-layer collider a sticker must be dropped on.
+        TargetNode deco = popup.decorationContainer.gameObject.AddComponent<TargetNode>();
+        deco.iconFormat = "sticker/{0}.png";
+        deco.imageFormat = "sticker_{0}.png";
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.streamingAssetsPath, "sticker_1.png"), new byte[1]);
+        deco.bindingNodes = new TargetNodeBinding[0];
+        deco.template = Prefab("StickerPrefab", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(SpriteDrag));
+        deco.OnUpdatedState.AddListener(popup.OnUpdateDecotations);
+        Spot("EyeArea", go.transform, -2f, 0f).gameObject.layer = LayerMask.NameToLayer("UI");
+        Icons("sticker/", 1);
+        ResetTargetNodeCall tab = Add<UITouch>("BtnDecoration", go.transform).gameObject.AddComponent<ResetTargetNodeCall>();
+        tab.popup = popup;
+        tab.data = Add<SidebarData>("ToolDecoration", go.transform);
+        tab.data.targetNode = deco;
+        tab.data.template = popup.firstData.template;
+        tab.GetComponent<UITouch>().onTouchClick.AddListener(tab.Reshow);
         Add<UITouch>("BtnClose", go.transform).onTouchClick.AddListener(popup.Close);
+    }
+
+    static void Icons(string dir, int count) {
+        for (int i = 1; i <= count; i++) {
+            Sprite icon = UnityEngine.Sprite.Create(new Texture2D(10, 10), new Rect(0, 0, 10, 10), Vector2.zero);
+            icon.name = i.ToString();
+            EngineHost.RegisterResource(dir + i, icon);
+        }
     }
 }
 
@@ -219,8 +242,8 @@ public static partial class Scenes {
 }
 
 /// <summary>
-/// The inspector's persistent call with an object argument: TargetNode's reset calls
-/// OnResetTargetNode(data) on the popup.
+/// The inspector's persistent calls with an object argument: TargetNode's reset calls
+/// OnResetTargetNode(data) on the popup, a tab calls ReshowSidebar(data).
 /// </summary>
 public class ResetTargetNodeCall : MonoBehaviour {
     public EyeShadowPopupController popup;
@@ -228,5 +251,9 @@ public class ResetTargetNodeCall : MonoBehaviour {
 
     public void Invoke() {
         popup.OnResetTargetNode(data);
+    }
+
+    public void Reshow() {
+        popup.ReshowSidebar(data);
     }
 }

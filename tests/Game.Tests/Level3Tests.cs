@@ -207,12 +207,35 @@ public class Level3Tests : GameTest {
         EngineHost.Click(Icon(popup, "Item_2"));
         Assert.True(Played("UI/button_common"));
         Assert.Equal((Color)new Color32(66, 53, 251, 255), popup.painter.penColor);
+        // Paying in the popup the locked icon opened unlocks it in the open sidebar.
+        EngineHost.Run(0.5f);
+        EngineHost.Click(Find<IapPopUp>().btnBuy.gameObject);
+        Assert.Equal("Purchase:" + UnlockManager.all_content, PluginManager.Instance.Calls.Last());
+        PluginManager.Instance.AnswerPurchase(true);
+        EngineHost.Run(0.1f);
+        Assert.Null(Icon(popup, "Item_2").transform.Find("lockImg"));
+        EngineHost.Click(Icon(popup, "Item_2"));
+        Assert.Equal((Color)new Color32(251, 38, 170, 255), popup.painter.penColor);
         Paint(popup.painter.transform.position, popup.painter.transform.position + Vector3.right);
         Assert.True(popup.painter.CoveredShare() > 0f);
         EngineHost.Click(Icon(popup, "Item_reset"));
         Assert.Equal(0f, popup.painter.CoveredShare());
         Assert.Equal((Color)new Color32(255, 31, 42, 255), popup.painter.penColor);
         Paint(popup.painter.transform.position, popup.painter.transform.position + Vector3.up);
+
+        // Two stickers from the decoration tab: one dropped on the UI-layer eye area stays, one
+        // dropped off it shrinks away.
+        EngineHost.Click(popup.transform.Find("BtnDecoration").gameObject);
+        EngineHost.Run(1f);
+        EngineHost.Click(Icon(popup, "Item_1"));
+        EngineHost.Click(Icon(popup, "Item_1"));
+        EngineHost.Run(0.1f);
+        Transform decos = popup.decorationContainer, kept = decos.GetChild(1), dropped = decos.GetChild(2);
+        Assert.Equal(3, decos.childCount);
+        MouseDrag(kept.position, popup.transform.Find("EyeArea").position);
+        MouseDrag(dropped.position, dropped.position + Vector3.down * 3);
+        EngineHost.Run(0.2f);
+        Assert.True(kept && !dropped && kept.localScale == Vector3.one);
 
         GameObject layer = popup.layerEyeShadow;
         EngineHost.Click(popup.transform.Find("BtnClose").gameObject);
