@@ -97,6 +97,8 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnBeginDrag(PointerEventData eventData) {
         if (!enabled || !touchEnable || dragging || null != backTween) return;
+        GalneTor.BenchTool tool = GetComponent<GalneTor.BenchTool>();
+        if (tool && !tool.CheckPreDoneTool()) return;
         if (!dragged) {
             dragged = true;
             defaultPosition = dragTarget.localPosition;

@@ -35,6 +35,9 @@ public class UITouch : MonoBehaviour, IPointerDownHandler, IPointerClickHandler 
 
     public void OnPointerClick(PointerEventData eventData) {
         if (!enabled || !touchEnable) return;
+        // A bench tool refuses (its prerequisite jumps) until the tool it needs is done.
+        GalneTor.BenchTool tool = GetComponent<GalneTor.BenchTool>();
+        if (tool && !tool.CheckPreDoneTool()) return;
         if (animable) Bounce();
         onTouchClick.Invoke();
     }

@@ -182,9 +182,10 @@ public class Level1Tests : GameTest {
         BenchTool lift = GameObject.Find("ToolYaLing").GetComponent<BenchTool>();
         lift.preDoneTool = run;
         float y = run.transform.localPosition.y;
-        Assert.False(lift.CheckPreDoneTool());
-        Assert.False(lift.CheckPreDoneTool());
+        EngineHost.Click(lift.gameObject);
+        EngineHost.Click(lift.gameObject);
         Assert.NotNull(GameObject.Find("BlockLayer2"));
+        Assert.Null(GameObject.Find("TransitionFade"));
         EngineHost.Run(0.1f);
         Assert.True(run.transform.localPosition.y > y);
         EngineHost.Run(0.5f);
