@@ -1,18 +1,10 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GalneTor;
 using DragonBones;
 
 public static partial class Scenes {
-    /// <summary>
-    /// Sets a field as the inspector would, private [SerializeField] ones included.
-    /// </summary>
-    static void Level1Field(object target, string field, object value) {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     static ActionKit Level1Kit(string name, Transform parent) {
         return Node(name, parent, typeof(RectTransform), typeof(Image), typeof(ActionKit)).GetComponent<ActionKit>();
     }
@@ -37,7 +29,7 @@ public static partial class Scenes {
         bench.SetActive(false);
         ui.layerBench = bench;
         Transform tools = Node("Tools", bench.transform, typeof(RectTransform)).transform;
-        Level1Field(bench.GetComponent<BenchKit>(), "toolPanel", tools.gameObject);
+        Set(bench.GetComponent<BenchKit>(), "toolPanel", tools.gameObject);
         ui.itemHandTip = Add<RectTransform>("HandTip", ui.transform);
         Add<Image>("Hand", ui.itemHandTip);
         ui.itemHandTip.gameObject.SetActive(false);
@@ -49,7 +41,7 @@ public static partial class Scenes {
         UnityEngine.Events.UnityAction[] picks = { view.OnClickToolPaoBuJi, view.OnClickToolYaLing, view.OnClickToolTiaoSheng };
         for (int i = 0; i < 3; i++) {
             GameObject tool = Node(toolNames[i], tools, typeof(RectTransform), typeof(Image), typeof(UITouch), typeof(BenchTool));
-            Level1Field(tool.GetComponent<BenchTool>(), "doneAnimImmediately", true);
+            Set(tool.GetComponent<BenchTool>(), "doneAnimImmediately", true);
             tool.GetComponent<UITouch>().onTouchClick.AddListener(ui.HideBench);
             tool.GetComponent<UITouch>().onTouchClick.AddListener(picks[i]);
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -9,17 +8,6 @@ using GalneTor;
 /// SceneLevel3 (makeup) and the popups it opens, as the engine would load them.
 /// </summary>
 public static partial class Scenes {
-    /// <summary>
-    /// Sets a serialized field the inspector would set, private ones too.
-    /// </summary>
-    public static void Set(object o, string field, object value) {
-        for (Type t = o.GetType(); t != null; t = t.BaseType) {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(o, value); return; }
-        }
-        throw new ArgumentException(field);
-    }
-
     public static BoxCollider2D Spot(string name, Transform parent, float x, float y) {
         BoxCollider2D col = Add<BoxCollider2D>(name, parent);
         col.transform.position = new Vector3(x, y, 0);

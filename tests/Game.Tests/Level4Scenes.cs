@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GalneTor;
@@ -39,7 +38,7 @@ public static partial class Scenes {
         GameObject bench = ui.layerBench = Node("LayerBench", ui.transform, typeof(RectTransform), typeof(ActionKit), typeof(BenchKit));
         bench.SetActive(false);
         GameObject panel = Node("ToolPanel", bench.transform, typeof(RectTransform));
-        typeof(BenchKit).GetField("toolPanel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bench.GetComponent<BenchKit>(), panel);
+        Set(bench.GetComponent<BenchKit>(), "toolPanel", panel);
         GameObject tool = Node("ToolDress", panel.transform, typeof(RectTransform), typeof(BenchTool), typeof(UITouch), typeof(SidebarData));
         SidebarData data = tool.GetComponent<SidebarData>();
         data.targetNode = dress;

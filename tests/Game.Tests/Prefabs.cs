@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -6,6 +7,17 @@ using UnityEngine.UI;
 /// The prefabs that several scenes load from Resources, built as the engine would load them.
 /// </summary>
 public static partial class Scenes {
+    /// <summary>
+    /// Sets a serialized field the inspector would set, private ones too.
+    /// </summary>
+    public static void Set(object o, string field, object value) {
+        for (Type t = o.GetType(); t != null; t = t.BaseType) {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null) { f.SetValue(o, value); return; }
+        }
+        throw new ArgumentException(field);
+    }
+
     /// <summary>
     /// An inactive prefab root registered under its resource name.
     /// </summary>
