@@ -38,10 +38,6 @@ public class SpriteDrag : MonoBehaviour {
     private Vector3 home;
     private Tween backTween;
 
-    public bool IsDragging {
-        get { return dragging; }
-    }
-
     void Awake() {
         if (!dragTarget) dragTarget = transform;
         home = dragTarget.localPosition;

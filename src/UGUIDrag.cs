@@ -59,10 +59,6 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         SetDefalutCachePosition();
     }
 
-    public bool IsDragging {
-        get { return dragging; }
-    }
-
     /// <summary>
     /// Off: drags are ignored until it is turned on again.
     /// </summary>

@@ -103,17 +103,6 @@ namespace DragonBones
             if (!list.Contains(listener)) list.Add(listener);
         }
 
-        public void RemoveEventListener(string type, ListenerDelegate<T> listener)
-        {
-            List<ListenerDelegate<T>> list;
-            if (listeners != null && listeners.TryGetValue(type, out list)) list.Remove(listener);
-        }
-
-        public bool HasEventListener(string type)
-        {
-            List<ListenerDelegate<T>> list;
-            return listeners != null && listeners.TryGetValue(type, out list) && list.Count > 0;
-        }
 
         public void DispatchEvent(string type, T eventObject)
         {

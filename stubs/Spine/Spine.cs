@@ -16,9 +16,6 @@ namespace Spine
         public bool loop;
         public float trackTime;
         internal bool completed;
-        public int TrackIndex { get { return trackIndex; } }
-        public bool Loop { get { return loop; } }
-        public float TrackTime { get { return trackTime; } }
     }
 
     public class Skeleton

@@ -233,11 +233,6 @@ namespace UnityEngine
             return new Vector3(D(q.x, ls.x), D(q.y, ls.y), D(q.z, ls.z));
         }
         static float D(float a, float b) => b == 0 ? 0 : a / b;
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void Translate(Vector3 d) => position += rotation * d;
-        public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }

@@ -79,8 +79,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; foreach (var kv in source.props) props[kv.Key] = kv.Value; name = source.name; }
         public void SetFloat(string name, float value) => props[name] = value;
-        public float GetFloat(string name) { object v; return props.TryGetValue(name, out v) && v is float f ? f : 0f; }
-        public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) { object v; return props.TryGetValue(name, out v) && v is Color c ? c : Color.white; }
         public void SetTexture(string name, Texture value) => props[name] = value;
         public Texture GetTexture(string name) { object v; props.TryGetValue(name, out v); return v as Texture; }
@@ -276,8 +274,6 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance) => RaycastAll(origin, direction, distance, -1);
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask)
             => Array.ConvertAll(OverlapPointAll(origin, layerMask), c => new RaycastHit2D { collider = c, point = origin });
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -5)
-        { var a = RaycastAll(origin, direction, distance, layerMask); return a.Length > 0 ? a[0] : default(RaycastHit2D); }
     }
 
     public sealed class Canvas : Behaviour

@@ -202,13 +202,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { p = predicate; }
         public override bool keepWaiting => !p();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> p;
-        public WaitWhile(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting => p();
-    }
-
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

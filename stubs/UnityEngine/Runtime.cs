@@ -182,13 +182,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3((p.x - c.x) * Ppu + Screen.width / 2f, (p.y - c.y) * Ppu + Screen.height / 2f, p.z);
         }
-        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(p), Vector3.forward);
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
     }
 
     public static class Resources
@@ -239,7 +232,6 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) { }
         public void Dispose() { }
     }
-    public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 }
 
 namespace UnityEngine.SceneManagement
