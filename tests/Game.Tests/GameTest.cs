@@ -28,6 +28,13 @@ public abstract class GameTest {
         Assert.True(EngineHost.RunUntil(done, maxSeconds), "timed out");
     }
 
+    /// <summary>
+    /// Time passes for a video unlock the game saved (its DateTime ticks): it becomes that many hours older.
+    /// </summary>
+    protected static void Age(string key, double hours) {
+        PlayerPrefs.SetString(key, new DateTime(long.Parse(PlayerPrefs.GetString(key))).AddHours(-hours).Ticks.ToString());
+    }
+
     protected static bool Played(string sound) {
         return EngineHost.Sounds.Contains(sound);
     }

@@ -195,20 +195,26 @@ public class MapTests : GameTest {
     public void SceneLockHoldsFor24HoursAfterAVideo() {
         OpenMap(2, 1);
         int called = 0;
-        PlayerPrefs.SetString(UnlockManager.Level2, DateTime.Now.AddHours(-23.9).Ticks.ToString());
-        MapManager.Instance.ShowSceneLock(UnlockManager.Level2, () => called++);
-        Assert.Equal(1, called);
-        Assert.Null(Find<ScenLockedController>());
-
-        PlayerPrefs.SetString(UnlockManager.Level2, DateTime.Now.AddHours(-24.1).Ticks.ToString());
         MapManager.Instance.ShowSceneLock(UnlockManager.Level2, () => called++);
         EngineHost.Run(1.5f);
+        EngineHost.Click(Find<IapPopUp>().btnVideo.gameObject);
+        PluginManager.Instance.AnswerVideo(true);
+        EngineHost.Run(1f);
         Assert.Equal(1, called);
+        Age(UnlockManager.Level2, 23.9);
+        MapManager.Instance.ShowSceneLock(UnlockManager.Level2, () => called++);
+        Assert.Equal(2, called);
+        Assert.Null(Find<ScenLockedController>());
+
+        Age(UnlockManager.Level2, 0.2);
+        MapManager.Instance.ShowSceneLock(UnlockManager.Level2, () => called++);
+        EngineHost.Run(1.5f);
+        Assert.Equal(2, called);
         Assert.NotNull(Find<ScenLockedController>());
 
         Messenger.Broadcast("event_unlock_level");
         EngineHost.Run(1f);
-        Assert.Equal(2, called);
+        Assert.Equal(3, called);
         Assert.Null(Find<ScenLockedController>());
     }
 

@@ -42,7 +42,16 @@ public class UnlockTests : GameTest {
         EngineHost.Run(0.5f);
     }
 
-    static string Ago(double hours) { return DateTime.Now.AddHours(-hours).Ticks.ToString(); }
+    /// <summary>
+    /// Unlocks a video-locked icon or tool the player's way: tap, the offer's video button, watched.
+    /// </summary>
+    static void Watch(Component locked) {
+        EngineHost.Click(locked.gameObject);
+        EngineHost.Run(0.5f);
+        EngineHost.Click(Find<IapPopUp>().btnVideo.gameObject);
+        PluginManager.Instance.AnswerVideo(true);
+        EngineHost.Run(1f);
+    }
 
     [Fact]
     public void LockedIconOpensTheOfferInsteadOfChoosing() {
@@ -190,14 +199,16 @@ public class UnlockTests : GameTest {
         ToolIconButton video = Of<ToolIconButton>(ui, "IconVideo"), iap = Of<ToolIconButton>(ui, "IconIap");
         BaseTool tool = Of<BaseTool>(ui, "ToolVideo"), iapTool = Of<BaseTool>(ui, "ToolIap");
 
-        PlayerPrefs.SetString("IconVideo", Ago(23.9));
-        PlayerPrefs.SetString("IconIap", Ago(1));
-        PlayerPrefs.SetString("ToolVideo", Ago(23.9));
+        Watch(video);
+        Watch(tool);
+        PlayerPrefs.SetString("IconIap", PlayerPrefs.GetString("IconVideo"));
+        Age("IconVideo", 23.9);
+        Age("ToolVideo", 23.9);
         Assert.True(mgr.GetSideIconUnlockStatus(video));
         Assert.False(mgr.GetSideIconUnlockStatus(iap));
         Assert.True(mgr.GetToolUnlockStatus(tool));
-        PlayerPrefs.SetString("IconVideo", Ago(24.1));
-        PlayerPrefs.SetString("ToolVideo", Ago(24.1));
+        Age("IconVideo", 0.2);
+        Age("ToolVideo", 0.2);
         Assert.False(mgr.GetSideIconUnlockStatus(video));
         Assert.False(mgr.GetToolUnlockStatus(tool));
 
