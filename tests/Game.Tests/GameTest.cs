@@ -35,6 +35,17 @@ public abstract class GameTest {
         PlayerPrefs.SetString(key, new DateTime(long.Parse(PlayerPrefs.GetString(key))).AddHours(-hours).Ticks.ToString());
     }
 
+    /// <summary>
+    /// A mouse press and release, a frame each, over a world point.
+    /// </summary>
+    protected static void Tap(Vector3 world) {
+        Vector3 at = Camera.main.WorldToScreenPoint(world);
+        EngineHost.SetMouse(at, true);
+        EngineHost.Step(1f / 60);
+        EngineHost.SetMouse(at, false);
+        EngineHost.Step(1f / 60);
+    }
+
     protected static bool Played(string sound) {
         return EngineHost.Sounds.Contains(sound);
     }

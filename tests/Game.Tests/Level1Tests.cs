@@ -134,36 +134,28 @@ public class Level1Tests : GameTest {
         BackAtBenchWithTool(m, "ToolYaLing");
     }
 
-    static void Tap() {
-        Vector3 at = Camera.main.WorldToScreenPoint(Vector3.zero);
-        EngineHost.SetMouse(at, true);
-        EngineHost.Step(1f / 60);
-        EngineHost.SetMouse(at, false);
-        EngineHost.Step(1f / 60);
-    }
-
     [Fact]
     public void RopeCountsTimedJumpsAndFallsOnAMistimedOne() {
         BodyManager m = StartAtBench();
         BodyViewController v = Pick(m, "ToolTiaoSheng", 2);
         SpriteRenderer rope = v.tranShengZi.GetComponent<SpriteRenderer>();
-        Tap();
+        Tap(Vector3.zero);
         Assert.Equal("tiao_sheng", v.animPlayer.animation.lastAnimationName);
         Assert.True(Played("effect/rope"));
         RunUntil(() => rope.sortingLayerName == "UI");
-        Tap(); // the rope is on its way up: a fall
+        Tap(Vector3.zero); // the rope is on its way up: a fall
         Assert.Equal("tiao_sheng_bandao", v.animPlayer.animation.lastAnimationName);
-        Tap(); // ignored while falling
+        Tap(Vector3.zero); // ignored while falling
         Assert.Single(EngineHost.Sounds, "effect/Ow");
         RunUntil(() => v.animPlayer.animation.lastAnimationName == "moren_huxidonghua");
         Assert.Equal(-1.75f, v.tranShengZi.position.y, 3);
         Assert.Equal(0f, v.proHeart.fillAmount);
-        Tap();
+        Tap(Vector3.zero);
         for (int i = 0; i < 20; i++) {
             RunUntil(() => rope.sortingLayerName == "UI");
             RunUntil(() => v.spriteTiaoShengQuYu.color == Color.green);
             if (i == 1) EngineHost.Run(0.1f); // late in the window: good
-            Tap();
+            Tap(Vector3.zero);
             Assert.Equal(i >= 1, Played("lv1/10"));
         }
         Assert.True(Played("lv1/9"));

@@ -37,14 +37,6 @@ public class MapTests : GameTest {
         return t.GetComponent<SpriteRenderer>().sprite.name + (t.GetComponent<Collider2D>().enabled ? "" : "-off");
     }
 
-    static void Tap(Transform t) {
-        Vector3 p = Camera.main.WorldToScreenPoint(t.position);
-        EngineHost.SetMouse(p, true);
-        EngineHost.Step(1 / 60f);
-        EngineHost.SetMouse(p, false);
-        EngineHost.Step(1 / 60f);
-    }
-
     [Fact]
     public void MapDrawsTheLevelsAndRevealsTheOneJustUnlocked() {
         GameData.SharedData["UnlockedMap"] = 3;
@@ -62,7 +54,7 @@ public class MapTests : GameTest {
         Assert.True(view.fatModel.activeSelf && !view.thinModel.activeSelf);
         Assert.False(GameData.SharedData.ContainsKey("UnlockedMap"));
 
-        Tap(Lv(view, 4));
+        Tap(Lv(view, 4).position);
         EngineHost.Run(1f);
         Assert.False(Played("UI/hd_fx_sys_itemplus"));
     }
@@ -72,7 +64,7 @@ public class MapTests : GameTest {
         MapViewController view = OpenMap(3, 1);
         ShowAnimDone();
         Transform step = Lv(view, 1).Find("steps").GetChild(1);
-        Tap(Lv(view, 3));
+        Tap(Lv(view, 3).position);
         Assert.True(Played("UI/hd_fx_sys_itemplus"));
         Assert.NotEqual(Vector3.one, Lv(view, 3).localScale);
         RunUntil(() => Vector3.Distance(view.sign.position, step.position) < 0.01f);
@@ -88,7 +80,7 @@ public class MapTests : GameTest {
         ShowAnimDone();
         Assert.True(view.thinModel.activeSelf);
         Transform steps = Lv(view, 1).Find("steps");
-        Tap(Lv(view, 1));
+        Tap(Lv(view, 1).position);
         RunUntil(() => Vector3.Distance(view.sign.position, steps.GetChild(1).position) < 0.01f);
         Assert.True(view.fatModel.activeSelf);
         RunUntil(() => Vector3.Distance(view.sign.position, steps.GetChild(0).position) < 0.01f);
@@ -99,7 +91,7 @@ public class MapTests : GameTest {
         view = OpenMap(3, 2);
         ShowAnimDone();
         Vector3 at = view.sign.position;
-        Tap(Lv(view, 2));
+        Tap(Lv(view, 2).position);
         Assert.Equal("click", Look(view, 2));
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneLevel2"), 2.5f);
         Assert.Equal(at, view.sign.position);
