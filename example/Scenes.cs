@@ -55,6 +55,10 @@ public static partial class Scenes {
     /// </summary>
     public static LaunchManager Launch() {
         LaunchManager launch = new GameObject("LaunchManager").AddComponent<LaunchManager>();
+        launch.ios_full_version = "full_version";
+        launch.ios_all_content = "all_content";
+        launch.ios_all_level = "all_level";
+        launch.ios_no_ads = "no_ads";
         return launch;
     }
 

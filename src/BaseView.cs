@@ -39,7 +39,7 @@ public class BaseView : MonoBehaviour {
     }
 
     /// <summary>
-    /// One frame after enabling, when the scene is built, every bench tool with SidebarData and a
+    /// One frame after enabling, when the scene is built, every bench item with SidebarData and a
     /// UGUIDrag (in the page's layer widgets or under this view) reports its return to OnSidebarToolBack.
     /// </summary>
     private IEnumerator HookSidebarTools() {
@@ -50,7 +50,7 @@ public class BaseView : MonoBehaviour {
         }
         foreach (SidebarData data in datas) {
             UGUIDrag drag = data.GetComponent<UGUIDrag>();
-            if (null == drag || null == data.GetComponent<BenchTool>()) continue;
+            if (null == drag) continue;
             drag.OnTweenOverAction -= OnSidebarToolBack;
             drag.OnTweenOverAction += OnSidebarToolBack;
             hookedDrags.Add(drag);

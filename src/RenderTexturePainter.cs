@@ -33,10 +33,16 @@ public class RenderTexturePainter : MonoBehaviour {
     public int sortingOrder;
 
     /// <summary>
-    /// The grid, [column, row] from the bottom left; true where painted.
+    /// The grid, [column, row] from the bottom left; true where painted. It is held by a shared object, as the
+    /// render texture is, so a copy of the painter shows the same paint.
     /// </summary>
-    [NonSerialized]
-    public bool[,] cells;
+    public bool[,] cells { get { return grid ? grid.cells : null; } }
+    [SerializeField, HideInInspector]
+    private PaintGrid grid;
+
+    public class PaintGrid : ScriptableObject {
+        public bool[,] cells;
+    }
 
     private bool drawing;
     private Vector3 lastPoint;
@@ -47,7 +53,8 @@ public class RenderTexturePainter : MonoBehaviour {
     public void Init() {
         int w = Mathf.Max(1, Mathf.CeilToInt(canvasSize.x / cellSize));
         int h = Mathf.Max(1, Mathf.CeilToInt(canvasSize.y / cellSize));
-        cells = new bool[w, h];
+        grid = ScriptableObject.CreateInstance<PaintGrid>();
+        grid.cells = new bool[w, h];
         drawing = false;
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the "(Advanced) CSharp Messenger" (Unity wiki): a string-keyed event bus, cleared by EngineHost.Reset.
+// Stand-in for the "(Advanced) CSharp Messenger" (Unity wiki): a string-keyed event bus, cleared when a scene loads and by EngineHost.Reset.
 using System.Collections.Generic;
 
 public delegate void Callback();
@@ -7,7 +7,7 @@ public static class Messenger
 {
     static readonly Dictionary<string, Callback> eventTable = new Dictionary<string, Callback>();
 
-    static Messenger() { UnityEngine.EngineHost.OnReset += () => eventTable.Clear(); }
+    static Messenger() { UnityEngine.EngineHost.OnReset += () => eventTable.Clear(); UnityEngine.EngineHost.OnSceneLoad += () => eventTable.Clear(); }
 
     public static void AddListener(string eventType, Callback handler)
     {

@@ -28,6 +28,7 @@ namespace UnityEngine
 
         internal static event Action<float> TweenUpdate;
         internal static event Action OnReset;
+        internal static event Action OnSceneLoad;
         public static readonly Dictionary<string, float> AnimationLengths = new Dictionary<string, float>();
         public static readonly List<string> Particles = new List<string>();
         public static readonly List<string> Sounds = new List<string>();
@@ -231,6 +232,7 @@ namespace UnityEngine
         {
             foreach (var go in objects.ToArray())
                 if (!go.destroyed && go.transform.parentT == null && !go.dontDestroy && !go.isAsset) DestroyNow(go);
+            OnSceneLoad?.Invoke();
             ScenesLoaded.Add(name);
             CurrentSceneName = name;
             Action b;

@@ -99,13 +99,35 @@ namespace UnityEngine.EventSystems
             var cam = Camera.main;
             foreach (var g in Object.FindObjectsOfType<UnityEngine.UI.Graphic>())
             {
-                if (!g.raycastTarget || !g.enabled || !(g.transform is RectTransform rt)) continue;
-                var c = cam.WorldToScreenPoint(rt.position);
-                var s = rt.lossyScale; float ppu = Screen.height / (2f * cam.orthographicSize);
-                float w = Math.Abs(rt.sizeDelta.x * s.x) * ppu, h = Math.Abs(rt.sizeDelta.y * s.y) * ppu;
-                if (Math.Abs(p.x - c.x) <= w / 2f && Math.Abs(p.y - c.y) <= h / 2f) return true;
+                if (!g.raycastTarget || !g.enabled || !(g.transform is RectTransform)) continue;
+                var (min, max) = ScreenArea(g.transform, cam);
+                if (p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y) return true;
             }
             return false;
+        }
+        // The screen area of a rect: a root canvas, or what is no rect, covers the screen; a stretched axis
+        // (anchorMin != anchorMax) spans its parent's area between the anchors, plus the offsets; else sizeDelta.
+        static (Vector2 min, Vector2 max) ScreenArea(Transform t, Camera cam)
+        {
+            var rt = t as RectTransform;
+            if (rt == null || (rt.GetComponent<Canvas>() != null && !(rt.parent is RectTransform))) return (Vector2.zero, new Vector2(Screen.width, Screen.height));
+            var c = cam.WorldToScreenPoint(rt.position);
+            var s = rt.lossyScale * (Screen.height / (2f * cam.orthographicSize));
+            float w = Math.Abs(rt.sizeDelta.x * s.x) / 2f, h = Math.Abs(rt.sizeDelta.y * s.y) / 2f;
+            Vector2 min = new Vector2(c.x - w, c.y - h), max = new Vector2(c.x + w, c.y + h);
+            if (rt.anchorMin == rt.anchorMax) return (min, max);
+            var (pMin, pMax) = ScreenArea(rt.parent, cam);
+            if (rt.anchorMin.x != rt.anchorMax.x)
+            {
+                min.x = pMin.x + (pMax.x - pMin.x) * rt.anchorMin.x + rt.offsetMin.x * s.x;
+                max.x = pMin.x + (pMax.x - pMin.x) * rt.anchorMax.x + rt.offsetMax.x * s.x;
+            }
+            if (rt.anchorMin.y != rt.anchorMax.y)
+            {
+                min.y = pMin.y + (pMax.y - pMin.y) * rt.anchorMin.y + rt.offsetMin.y * s.y;
+                max.y = pMin.y + (pMax.y - pMin.y) * rt.anchorMax.y + rt.offsetMax.y * s.y;
+            }
+            return (min, max);
         }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject g) => currentSelectedGameObject = g;

@@ -126,9 +126,8 @@ public static partial class Scenes {
         mask.onDragStart.AddListener(view.OnHoverMianMoStart);
         mask.onDragEnd.AddListener(view.OnHoverMianMoEnd);
         Tool("ToolMianMo2", first, 0f, view.OnHoverMianMo2, face).SetActive(false);
-        foreach (string lipName in new[] { "ToolLip", "LipDiy1" }) {
-            Tool(lipName, first, lipName == "ToolLip" ? 1f : 2f, null).AddComponent<SidebarData>();
-        }
+        Tool("ToolLip", first, 1f, null).AddComponent<SidebarData>();
+        Item("LipDiy1", first, 2f).AddComponent<SidebarData>(); // the lip case: no bench tool to finish
 
         CollisionTriggerTool clip = Tool("ToolYaTaoJia", first, 3f, view.OnHoverYaTaoJia, teeth, tray).GetComponent<CollisionTriggerTool>();
         clip.onDragStart.AddListener(view.OnToolYaTaoJiaStart);

@@ -238,17 +238,24 @@ public class Level3Tests : GameTest {
         Assert.True(kept && !dropped && kept.localScale == Vector3.one);
 
         GameObject layer = popup.layerEyeShadow;
+        float painted = popup.painter.CoveredShare();
+        Assert.True(painted > 0f);
         EngineHost.Click(popup.transform.Find("BtnClose").gameObject);
         RunUntil(() => Tool(ui, "ToolYanYing").IsDone);
         EngineHost.Run(0.5f);
         Transform eyes = m.viewController.layerEyeShadow;
         Assert.Equal(2, eyes.childCount);
         Assert.Same(layer.transform, eyes.GetChild(0));
-        Assert.True(layer.GetComponentInChildren<RenderTexturePainter>().CoveredShare() > 0f);
-        Assert.NotNull(eyes.GetChild(1).GetComponentInChildren<RenderTexturePainter>());
+        Assert.Equal(painted, layer.GetComponentInChildren<RenderTexturePainter>().CoveredShare());
+        Assert.Equal(painted, eyes.GetChild(1).GetComponentInChildren<RenderTexturePainter>().CoveredShare());
         Assert.False(layer.GetComponentInChildren<Collider2D>().enabled);
         Assert.Contains(EngineHost.Particles, p => p.StartsWith("Together") && p != "Together");
         Assert.Null(GameData.Instance.GetObject(ModelInfo.CLONE_LAYER_LIPSTICK));
+
+        // The finished model in the end storyboard shows the paint on both eyes.
+        RunUntil(() => Find<StoryBoardPopup>() != null);
+        RenderTexturePainter[] shown = Find<StoryBoardPopup>().bg.transform.Find("after").GetComponentsInChildren<RenderTexturePainter>();
+        Assert.Equal(new[] { painted, painted }, shown.Select(p => p.CoveredShare()));
     }
 
     // Presses the mouse at the first point, moves through the others a frame each, releases.

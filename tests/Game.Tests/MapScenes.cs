@@ -4,7 +4,7 @@ using GalneTor;
 
 public static partial class Scenes {
     /// <summary>
-    /// SceneMap: MapManager (with its "together" particle), MapViewController over four level objects L1-L4
+    /// SceneMap: MapManager (with its "together" particle), MapViewController over the seven level objects L1-L7
     /// (number child, BoxCollider2D; L1 has two "step" nodes towards L2), the marker, both models, the
     /// SpriteLayerInputManager feeding taps to the view, and MapUIController with a RESET menu and MoreGameButton.
     /// </summary>
@@ -21,7 +21,7 @@ public static partial class Scenes {
         view.mapStatusUnlocked = new Sprite { name = "unlocked" };
         view.mapStatusCurrent = new Sprite { name = "current" };
         view.mapStatusClick = new Sprite { name = "click" };
-        Vector3[] at = { new Vector3(-2, -3), new Vector3(0, -2), new Vector3(2, -1), new Vector3(0, 2) };
+        Vector3[] at = { new Vector3(-2, -3), new Vector3(0, -2), new Vector3(2, -1), new Vector3(0, 2), new Vector3(-2, 3), new Vector3(0, 4), new Vector3(2, 4.5f) };
         for (int i = 0; i < at.Length; i++) {
             GameObject lv = Node("L" + (i + 1), view.roadLvs, typeof(SpriteRenderer), typeof(BoxCollider2D));
             lv.transform.position = at[i];

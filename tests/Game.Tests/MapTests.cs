@@ -39,28 +39,29 @@ public class MapTests : GameTest {
 
     [Fact]
     public void MapDrawsTheLevelsAndRevealsTheOneJustUnlocked() {
-        GameData.SharedData["UnlockedMap"] = 3;
-        MapViewController view = OpenMap(3, 2);
+        // After the ending story: the exercise level (5) unlocked level 6.
+        GameData.SharedData["UnlockedMap"] = 6;
+        MapViewController view = OpenMap(6, 5);
         Assert.Equal(GameKit.STUDIONAME + "map", ModuleManager.Instance.EnteredModules.Last());
         Assert.True(ModuleManager.Instance.AdRequests.Last());
-        Assert.Equal("gray-off", Look(view, 3));
+        Assert.Equal("gray-off", Look(view, 6));
         ShowAnimDone();
-        Assert.Equal(new[] { "unlocked", "current", "unlocked", "gray-off" }, Enumerable.Range(1, 4).Select(i => Look(view, i)));
-        Assert.Equal(4, EngineHost.Sounds.Count(s => s == "effect/map_level"));
+        Assert.Equal(new[] { "unlocked", "unlocked", "unlocked", "unlocked", "current", "unlocked", "gray-off" }, Enumerable.Range(1, 7).Select(i => Look(view, i)));
+        Assert.Equal(7, EngineHost.Sounds.Count(s => s == "effect/map_level"));
         Assert.Equal(new[] { "UI/shiny", "UI/show" }, EngineHost.Sounds.Where(s => s.StartsWith("UI/")));
         Assert.Contains("Together", EngineHost.Particles);
-        Assert.Equal(Lv(view, 2).position, view.sign.position);
+        Assert.Equal(Lv(view, 5).position, view.sign.position);
         Assert.Equal(Vector3.one, view.sign.localScale);
-        Assert.True(view.fatModel.activeSelf && !view.thinModel.activeSelf);
+        Assert.True(view.thinModel.activeSelf && !view.fatModel.activeSelf);
         Assert.False(GameData.SharedData.ContainsKey("UnlockedMap"));
 
-        Tap(Lv(view, 4).position);
+        Tap(Lv(view, 7).position);
         EngineHost.Run(1f);
         Assert.False(Played("UI/hd_fx_sys_itemplus"));
     }
 
     [Fact]
-    public void TapOnALevelWalksTheMarkerThereAndLoadsIt() {
+    public void TapOnALevelWalksTheMarkerThereAndLoadsIt_ATapDuringTheWalkIsIgnored() {
         MapViewController view = OpenMap(3, 1);
         ShowAnimDone();
         Transform step = Lv(view, 1).Find("steps").GetChild(1);
@@ -69,7 +70,12 @@ public class MapTests : GameTest {
         Assert.NotEqual(Vector3.one, Lv(view, 3).localScale);
         RunUntil(() => Vector3.Distance(view.sign.position, step.position) < 0.01f);
         Assert.True(view.fatModel.activeSelf);
+        // The full-screen blocker is up for the walk: a tap on level 1 is not for the map.
+        Assert.NotNull(GameObject.Find("BlockLayer2"));
+        Tap(Lv(view, 1).position);
+        Assert.Equal(1, EngineHost.Sounds.Count(s => s == "UI/hd_fx_sys_itemplus"));
         RunUntil(() => EngineHost.ScenesLoaded.Contains("SceneLevel3"));
+        Assert.DoesNotContain("SceneLevel1", EngineHost.ScenesLoaded);
         Assert.Equal(3, PlayerPrefs.GetInt("CurrentLv"));
         Assert.Equal(3, UnlockManager.currentLv);
     }
@@ -217,6 +223,29 @@ public class MapTests : GameTest {
         EngineHost.Run(1.5f);
         EngineHost.Click(Find<ScenLockedController>().transform.Find("BtnMap").gameObject);
         RunUntil(() => EngineHost.ScenesLoaded.Count(s => s == "SceneMap") == 2);
+    }
+
+    [Fact]
+    public void APaidLevelPurchaseLiftsTheLockAfterAnEarlierLockWasLeftByItsMapButton() {
+        EngineHost.RegisterScene("SceneLevel2", () => Scenes.Level2());
+        Scenes.RegisterLevel2Popups();
+        Scenes.RegisterLevel3();
+        OpenMap(3, 1);
+        Loading.Create("SceneLevel2");
+        RunUntil(() => Find<ScenLockedController>() != null && Find<IapPopUp>() != null);
+        EngineHost.Run(1f);
+        EngineHost.Click(Find<ScenLockedController>().transform.Find("BtnMap").gameObject);
+        RunUntil(() => EngineHost.ScenesLoaded.Count(s => s == "SceneMap") == 2 && Loading.current == null);
+        Loading.Create("SceneLevel3");
+        RunUntil(() => Find<ScenLockedController>() != null && Find<IapPopUp>() != null);
+        EngineHost.Run(1f);
+        EngineHost.Click(Find<IapPopUp>().btnBuy.gameObject);
+        PluginManager.Instance.AnswerPurchase(true);
+        EngineHost.Run(1f);
+        Assert.Equal(1, PlayerPrefs.GetInt(UnlockManager.all_level));
+        Assert.Null(Find<ScenLockedController>());
+        Assert.Null(Find<IapPopUp>());
+        Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Exception"));
     }
 
     [Fact]
