@@ -57,11 +57,10 @@ public abstract class BaseStoryView : BaseView {
     }
 
     /// <summary>
-    /// OnPreStartAnim is called but its iterator is never yielded or started, so an override's body
-    /// does not run from here.
+    /// Runs OnPreStartAnim in place before the first step.
     /// </summary>
     protected IEnumerator StartAnim() {
-        OnPreStartAnim();
+        yield return OnPreStartAnim();
         yield return SwitchAnim();
     }
 

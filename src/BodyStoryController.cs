@@ -19,6 +19,8 @@ public class BodyStoryController : BaseStoryView
 
     public override void OnEnter()
     {
+		// Start has not run yet when the view is entered in the frame it becomes active.
+		Start();
 		if (Manager.showMenuInStoryView)
 		{
         	// Menu slides in during the story only when enabled; otherwise the UI controller shows

@@ -544,6 +544,8 @@ public class BodyViewController : BaseView
                 }
                 else if (indexSeleted == 1)
                 {
+                    // The release may have doubled the speed; the next clips play at normal speed.
+                    animPlayer.timeScale = 1;
                     // After a full lift completes, the character returns to the breathing loop.
                     // Other clips ending here are left alone.
                     if (animPlayer.animation.lastAnimationName == strYaLing)
@@ -848,7 +850,12 @@ public class BodyViewController : BaseView
         }
         else
         {
-            
+            // Taps are ignored while the rope still heads down from the start or the last jump;
+            // only the swing after it is judged.
+            if (seqTiaoSheng == null)
+            {
+                return;
+            }
             var sprite = tranShengZi.GetComponent<SpriteRenderer>();
             bool isMiss = true;
             // A jump is judged only while the rope is on the "Default" sorting layer, i.e. on its
@@ -900,8 +907,8 @@ public class BodyViewController : BaseView
                     
                         isMiss = false;
                         animPlayer.animation.Play(strTiaoSheng, 1);
-                        OnFinishTiaoShengOnce();
                         OnTiaoShengStart();
+                        OnFinishTiaoShengOnce();
                     }
                 }
             }

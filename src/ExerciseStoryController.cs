@@ -23,6 +23,8 @@ public class ExerciseStoryController : BaseStoryView
 
     public override void OnEnter()
     {
+        // Start has not run yet when the view is entered in the frame it becomes active.
+        Start();
         // If shown here, the UI controller skips the menu step-in.
         if (Manager.showMenuInStoryView)
         {

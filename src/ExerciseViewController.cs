@@ -188,13 +188,16 @@ public class ExerciseViewController : BaseView
         switch (type)
         {
             case EventObject.COMPLETE:
-                // Idle loops never reach here; any other animation ending resets the timing flags
-                // and replays idle.
+                // Idle loops never reach here; any other animation ending replays idle, and a pose
+                // also resets the timing flags, so a miss leaves the current cue open.
                 if (animPlayer.animation.lastAnimationName != strHuXi)
                 {
                     isPlaying = false;
-                    isGood = false;
-                    isPerfect = false;
+                    if (animPlayer.animation.lastAnimationName != strBanDao)
+                    {
+                        isGood = false;
+                        isPerfect = false;
+                    }
                     animPlayer.animation.Play(strHuXi, 0);
                 }
 

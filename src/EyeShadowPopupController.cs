@@ -174,7 +174,7 @@ public class EyeShadowPopupController : BasePopUp
         {
             // While off target the scale wobbles each frame as a sign the item will be dropped.
             float scale = Mathf.Sin(Time.frameCount) * 0.1f;
-            obj.transform.localScale += new Vector3(scale, scale, 1);
+            obj.transform.localScale += new Vector3(scale, scale, 0);
         }
         else
         {

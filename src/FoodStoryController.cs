@@ -20,6 +20,8 @@ public class FoodStoryController : BaseStoryView
 
     public override void OnEnter()
     {
+        // Start has not run yet when the view is entered in the frame it becomes active.
+        Start();
         if (Manager.showMenuInStoryView)
         {
             uiController.kitMenu.StartItemStepIn(0.5f);

@@ -109,11 +109,11 @@ public class FoodViewSubKaoMianBao : MonoBehaviour {
     /// </summary>
     IEnumerator OnStartKaoMianBao()
     {
+        view.touchSwitch.SetTouchEnable(false);
+
         yield return new WaitForSeconds(0.2f);
 
         float time = 5;
-
-        view.touchSwitch.SetTouchEnable(false);
 
         Transform btn = view.touchSwitch.transform;
         yield return btn.DOLocalRotate(new Vector3(0, 0, 90), 0.2f).WaitForCompletion();

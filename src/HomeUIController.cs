@@ -119,7 +119,7 @@ public class HomeUIController : BaseLayerWidget
         }
         else
         {
-            rectTran.DOAnchorPosY(kitBanner.subOff.position.y,0.2f).OnComplete(()=>
+            rectTran.DOMoveY(kitBanner.subOff.position.y,0.2f).OnComplete(()=>
             {
                 kitBanner.DebugBanner(() =>
                 {

@@ -322,6 +322,7 @@ public class MakeupViewController : BaseView
         // Undoes the +101 given on pickup.
         render.sortingOrder -= 101;
         float dur = 0.5f;
+        meimao.DOMoveX(endPos.x, dur);
         meimao.DOMoveY(endPos.y, dur).OnComplete(() =>
         {
             ++countMeiMao;
@@ -673,6 +674,7 @@ public class MakeupViewController : BaseView
         render.sortingOrder -= 101;
         float dur = 0.5f;
         // Unlike the brows, a single drop finishes this tool.
+        tao.DOMoveX(endPos.x, dur);
         tao.DOMoveY(endPos.y, dur).OnComplete(() =>
         {
             tool.enabled = false;

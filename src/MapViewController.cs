@@ -115,6 +115,7 @@ public class MapViewController : MonoBehaviour {
 		}
 
 		if (m_HaveUnlockMap) {
+			m_HaveUnlockMap = false;
 			Transform item = roadLvs.GetChild(m_CurrentUnlockMap - 1);
 	        item.GetComponent<SpriteRenderer>().sprite = mapStatusUnlocked;
             item.GetComponent<Collider2D>().enabled = true;

@@ -40,16 +40,17 @@ public class ScrollButtonController : MonoBehaviour
             }
             else if (direction == Direction.TopBtn)
             {
-                if (scrollRect.verticalNormalizedPosition > 0)
+                // Vertical 1 is the top and 0 the bottom.
+                if (scrollRect.verticalNormalizedPosition < 1)
                 {
-                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - 0.1f, .4f);
+                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition + 0.1f, .4f);
                 }
             }
             else if (direction == Direction.DownBtn)
             {
-                if (scrollRect.verticalNormalizedPosition < 1)
+                if (scrollRect.verticalNormalizedPosition > 0)
                 {
-                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition + 0.1f, .4f);
+                    scrollRect.DOVerticalNormalizedPos(scrollRect.verticalNormalizedPosition - 0.1f, .4f);
                 }
             }
         }

@@ -73,7 +73,7 @@ public class TestViewController : BaseView
     private IEnumerator Start()
     {
         anim.state.SetAnimation(0, "huxidonghua", true);
-        anim.AnimationName = "1";
+        anim.state.SetAnimation(1, "1", anim.loop);
 
         // Handlers are attached one frame later, so the animations set just above don't raise
         // these events.

@@ -61,11 +61,9 @@ public class UnlockManager
     public void ResetMapLevel()
     {
         PlayerPrefs.SetInt("UnlockMapLevel", 1);
-        // CurrentLv is saved before currentLv becomes 1, so storage keeps the old level until
-        // SaveCurrentlv runs.
+        currentLv = 1;
         PlayerPrefs.SetInt("CurrentLv",currentLv);
         PlayerPrefs.Save();
-        currentLv = 1;
     }
 
 

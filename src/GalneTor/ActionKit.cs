@@ -326,7 +326,7 @@ namespace GalneTor
             transform.localScale = Vector3.one * scaleMax;
 
             RunAction( () => { 
-                PlayEffect(true);
+                PlayEffect(false);
 
                 if(gameObject.activeSelf) 
                 {

@@ -158,13 +158,13 @@ namespace GalneTor
         }
 
         /// <summary>
-        /// Hops twice in place, 30 units high over 0.5 s. Any tween already on the item is killed
+        /// Hops twice in place, 30 units high over 0.5 s. Any tween already on the item is completed
         /// first so the hop starts from a settled position.
         /// </summary>
         public void JumpItem(GameObject item, float delay=0.0f)
         {
             RectTransform rt = item.GetComponent<RectTransform>();
-            rt.DOKill();
+            rt.DOKill(true);
 
             Vector2 originalPos = rt.anchoredPosition;
             rt.DOJumpAnchorPos( originalPos, 30.0f, 2, 0.5f).SetEase(Ease.Linear).SetDelay(delay);

@@ -89,7 +89,7 @@ namespace GalneTor {
             Sprite sprite = null;
             Transform child = sprites.Find(childName);
             if (null != child) {
-                sprite = child.GetComponent<Sprite>();
+                sprite = child.GetComponent<SpriteRenderer>().sprite;
             }
             return sprite;
         }

@@ -35,10 +35,11 @@ namespace GalneTor
             // Fast path skips the lock once created; the instance is never replaced afterwards.
             if (_instance == null)
             {
-                // Two threads can both pass the outer null check and the second one to enter
-                // constructs again, because the check is not repeated inside the lock.
+                // The check is repeated inside the lock, so a second thread that passed the outer
+                // check takes the instance the first one made.
                 lock (_lock)
                 {
+                    if (_instance != null) return _instance;
                     // See if the target type has a suitable ctor - if we get a match without an exception it does.
                     ConstructorInfo ctor = null;
                     Type type = typeof(T);

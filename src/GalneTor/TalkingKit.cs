@@ -242,6 +242,8 @@ namespace GalneTor
 
         void SetAnimHuxi(TrackEntry entry)
         {
+            // Only a clip played with toHuxi turns to breathing; breathing itself goes on.
+            if (!isToAnimHuXi && entry.Animation.Name != strAnimHuXi) return;
             isToAnimHuXi = false;
 
             animModel.state.ClearTracks();

@@ -172,6 +172,7 @@ namespace GalneTor
 			if (null != template && transform.childCount > SUB_NODE_MAX_COUNT) 
 			{
 				Debug.LogWarning ("Too many sub node!");
+				_updating = false;
 				return;
 			}
 

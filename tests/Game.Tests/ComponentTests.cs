@@ -97,12 +97,12 @@ public class ComponentTests : GameTest {
         EngineHost.Run(0.1f);
         EngineHost.Click(btn.gameObject);
         EngineHost.Run(0.5f);
-        Assert.Equal(0.6f, scroll.verticalNormalizedPosition, 4);
+        Assert.Equal(0.4f, scroll.verticalNormalizedPosition, 4);
         Assert.True(Played("UI/button_common"));
-        scroll.verticalNormalizedPosition = 1f;
+        scroll.verticalNormalizedPosition = 0f;
         EngineHost.Click(btn.gameObject);
         EngineHost.Run(0.5f);
-        Assert.Equal(1f, scroll.verticalNormalizedPosition);
+        Assert.Equal(0f, scroll.verticalNormalizedPosition);
     }
 
     [Fact]

@@ -14,6 +14,7 @@ public class LaunchHomeTests : GameTest {
             finish = Scenes.Add<ParticleSystem>("Finish", home.transform);
             finish.gameObject.SetActive(false);
             home.levelfinishParticle = finish;
+            home.uiController.transform.position = new Vector3(0, 2, 0);
             home.uiController.kitBanner.subOff.position = new Vector3(0, -3, 0);
         });
         Scenes.Launch();
@@ -30,7 +31,7 @@ public class LaunchHomeTests : GameTest {
         Assert.Null(Loading.current);
         // No banner outside the editor: the menu sits at the banner's "off" place.
         Assert.False(ui.kitBanner.gameObject.activeSelf);
-        Assert.Equal(-3f, ui.kitMenu.GetComponent<RectTransform>().anchoredPosition.y, 3);
+        Assert.Equal(-3f, ui.kitMenu.transform.position.y, 3);
         Assert.True(ui.kitMenu.transform.GetChild(0).gameObject.activeSelf);
         // Then the Play button moves in and pulses.
         RunUntil(() => ui.btnPlay.transform.localScale.x > 1.1f, 3f);

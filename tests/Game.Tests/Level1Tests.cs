@@ -124,6 +124,7 @@ public class Level1Tests : GameTest {
         Lift(2.6f); // 0.65 s: perfect
         Assert.True(Played("lv1/9") && !Played("lv1/10"));
         Assert.Equal("yaling_huxidonghua", v.animPlayer.animation.lastAnimationName);
+        Assert.Equal(1f, v.animPlayer.timeScale);
         Lift(1.9f); // 0.475 s: good
         Assert.True(Played("lv1/10"));
         Assert.Equal(2f / 15, v.proHeart.fillAmount, 3);
@@ -151,11 +152,14 @@ public class Level1Tests : GameTest {
         Assert.Equal(-1.75f, v.tranShengZi.position.y, 3);
         Assert.Equal(0f, v.proHeart.fillAmount);
         Tap(Vector3.zero);
+        Tap(Vector3.zero); // the rope only starts down: not a jump
         for (int i = 0; i < 20; i++) {
             RunUntil(() => rope.sortingLayerName == "UI");
             RunUntil(() => v.spriteTiaoShengQuYu.color == Color.green);
             if (i == 1) EngineHost.Run(0.1f); // late in the window: good
             Tap(Vector3.zero);
+            if (i == 2) Tap(Vector3.zero); // again as the rope goes on down: one pass, one jump
+            Assert.Equal(i + 1, EngineHost.Sounds.Count(s => s == "lv1/9" || s == "lv1/10"));
             Assert.Equal(i >= 1, Played("lv1/10"));
         }
         Assert.True(Played("lv1/9"));

@@ -148,7 +148,8 @@ public class Level2Tests : GameTest {
         DragTo(V.dragMianBao2, V.kitMianBaoJi.transform);
         EngineHost.Run(1f);
         EngineHost.Click(V.touchSwitch.gameObject);
-        Assert.True(Played("effect/bell"));
+        EngineHost.Click(V.touchSwitch.gameObject);
+        Assert.Single(EngineHost.Sounds, "effect/bell");
         RunUntil(() => Played("effect/toaster"));
         Assert.True(V.tipsGuan.activeSelf);
         Assert.False(V.kitMianBao1.gameObject.activeSelf);

@@ -117,5 +117,11 @@ public class Level5Tests : GameTest {
         Assert.Equal(1, Count("lv1/"));
         EngineHost.Run(0.2f);
         Assert.Equal(1f / 12, view.proHeart.fillAmount, 3);
+        // A fall that ends while the cue is still in its window leaves that cue to the right pose.
+        EngineHost.AnimationLengths["pu_dao"] = 0.3f;
+        pose = Tap(false, 1);
+        EngineHost.Run(0.35f);
+        TapPose(pose);
+        Assert.Equal(2, Count("lv1/"));
     }
 }

@@ -58,6 +58,12 @@ public class MapTests : GameTest {
         Tap(Lv(view, 7).position);
         EngineHost.Run(1f);
         Assert.False(Played("UI/hd_fx_sys_itemplus"));
+
+        // A reset afterwards does not reveal level 6 again.
+        EngineHost.Click(MapManager.Instance.uiController.menuKit.transform.GetChild(0).gameObject);
+        EngineHost.Run(2f);
+        Assert.Equal("gray-off", Look(view, 6));
+        Assert.Single(EngineHost.Sounds, "UI/shiny");
     }
 
     [Fact]

@@ -26,7 +26,7 @@ public class TestSceneTests : GameTest {
         TestViewController view = TestManager.Instance.viewController;
         EngineHost.Run(1.1f);
         Assert.Equal(view.head.transform.position, view.picture.transform.position);
-        Assert.Equal("1", view.anim.AnimationName);
+        Assert.Equal("huxidonghua", view.anim.AnimationName);
         Assert.Empty(LogsFrom(0, "started a new animation"));
 
         EngineHost.SetKey(KeyCode.A, true);
@@ -35,7 +35,8 @@ public class TestSceneTests : GameTest {
         EngineHost.SetKey(KeyCode.B, true);
         EngineHost.Run(1f);
         Assert.Equal(new[] { "track 1 started a new animation.", "track 2 started a new animation." }, LogsFrom(0, "started"));
-        Assert.Equal(new[] { "track 0 An animation ended!", "track 1 An animation ended!" }, LogsFrom(0, "ended"));
+        // Track 0 keeps looping under the tracks the keys play on.
+        Assert.Equal(new[] { "track 0 An animation ended!", "track 1 An animation ended!", "track 0 An animation ended!", "track 1 An animation ended!" }, LogsFrom(0, "ended"));
     }
 
     [Fact]
@@ -175,5 +176,10 @@ public class TestSceneTests : GameTest {
         EngineHost.Run(1f);
         Assert.Null(talk.animModel.state.GetCurrent(0));
         Assert.Equal("huxi", talk.animModel.state.GetCurrent(1).Animation.Name);
+
+        // Without toHuxi the clip does not turn to breathing.
+        talk.PlayAnimation("wave", 0f, false);
+        EngineHost.Run(1.5f);
+        Assert.Null(talk.animModel.state.GetCurrent(1));
     }
 }
