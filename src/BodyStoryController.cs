@@ -19,7 +19,7 @@ public class BodyStoryController : BaseStoryView
 
     public override void OnEnter()
     {
-		// Start has not run yet when the view is entered in the frame it becomes active.
+		// Start may not have run yet when the view is entered in the frame it becomes active.
 		Start();
 		if (Manager.showMenuInStoryView)
 		{

@@ -23,7 +23,7 @@ public class DressupStoryController : BaseStoryView
 
     public override void OnEnter()
     {
-        // Start has not run yet when the view is entered in the frame it becomes active.
+        // Start may not have run yet when the view is entered in the frame it becomes active.
         Start();
         // When the menu steps in here, the UI controller skips it later.
         if (Manager.showMenuInStoryView)

@@ -23,7 +23,7 @@ public class ExerciseStoryController : BaseStoryView
 
     public override void OnEnter()
     {
-        // Start has not run yet when the view is entered in the frame it becomes active.
+        // Start may not have run yet when the view is entered in the frame it becomes active.
         Start();
         // If shown here, the UI controller skips the menu step-in.
         if (Manager.showMenuInStoryView)

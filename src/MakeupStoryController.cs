@@ -20,7 +20,7 @@ public class MakeupStoryController : BaseStoryView
 
     public override void OnEnter()
     {
-        // Start has not run yet when the view is entered in the frame it becomes active.
+        // Start may not have run yet when the view is entered in the frame it becomes active.
         Start();
         if(Manager.showMenuInStoryView)
         {
