@@ -179,11 +179,11 @@ public class DressupManager : GamePageManager
         BlockLayer.Remove(0f);
         if (showStoryBoardEnd)
         {
-            StoryBoardPopup b = StoryBoardPopup.ShowStoyBoardEnd("Assets/Preloads/Texture/storyboardend/4.png", "Assets/Preloads/Texture/storyboardend/text.png", "storyboardend/4", 5f);
+            StoryBoardPopup window = StoryBoardPopup.ShowStoyBoardEnd("Assets/Preloads/Texture/storyboardend/4.png", "Assets/Preloads/Texture/storyboardend/text.png", "storyboardend/4", 5f);
             // Keeps the windows under the board open on close, so the map or present popup can
             // follow.
-            b.keepWindowsOnClose = true;
-            b.onCloseEvent.AddListener(delegate ()
+            window.keepWindowsOnClose = true;
+            window.onCloseEvent.AddListener(delegate ()
             {
                 // Cleared so a later completion in this session skips the end board.
                 showStoryBoardEnd = false;
@@ -194,12 +194,12 @@ public class DressupManager : GamePageManager
             // The dressed model is cloned into the board's "after" slot so the end picture shows
             // the player's outfit.
             GameObject model = viewController.GetModel();
-            Transform tran = b.bg.transform.Find("after");
+            Transform afterTrans = window.bg.transform.Find("after");
             // Without an "after" child the clone stays where GetModel left it.
-            if (null != tran)
+            if (null != afterTrans)
             {
                 Transform mTran = model.transform;
-                mTran.SetParent(tran);
+                mTran.SetParent(afterTrans);
                 mTran.localPosition = new Vector3(-20, -26, 0);
                 mTran.localScale = Vector3.one * 0.39f;
                 mTran.localEulerAngles = Vector3.zero;

@@ -170,9 +170,9 @@ public class ExerciseManager : GamePageManager
 
         if (showStoryBoardEnd)
         {
-            StoryBoardPopup b = StoryBoardPopup.ShowStoyBoardEnd("Assets/Preloads/Texture/storyboardend/5.png", "Assets/Preloads/Texture/storyboardend/text.png", "storyboardend/5", 5f);
-            b.keepWindowsOnClose = true;
-            b.onCloseEvent.AddListener(delegate ()
+            StoryBoardPopup window = StoryBoardPopup.ShowStoyBoardEnd("Assets/Preloads/Texture/storyboardend/5.png", "Assets/Preloads/Texture/storyboardend/text.png", "storyboardend/5", 5f);
+            window.keepWindowsOnClose = true;
+            window.onCloseEvent.AddListener(delegate ()
             {
                 // Later completions this session skip the end board.
                 showStoryBoardEnd = false;

@@ -53,14 +53,14 @@ public class FoodManager : GamePageManager
         {
             // Closing this storyboard, by tap or after the timeout, is the only path from here to
             // OnModuleStart.
-            StoryBoardPopup m_storyboard = StoryBoardPopup.ShowStoyBoard(
+            StoryBoardPopup storyboard = StoryBoardPopup.ShowStoyBoard(
                 "Assets/Preloads/Texture/storyboard/2.png",
                 "Assets/Preloads/Texture/storyboard/text.png",
                 "storyboard/2",
                 5f
             );
             //除了点击关闭界面,自动关闭有效时间
-            m_storyboard.onCloseEvent.AddListener(delegate ()
+            storyboard.onCloseEvent.AddListener(delegate ()
             {
                 ShowSceneLock("SceneLevel2", delegate
                 {
@@ -194,7 +194,7 @@ public class FoodManager : GamePageManager
         BlockLayer.Remove(0f);
         if (showStoryBoardEnd)
         {
-            StoryBoardPopup m_storyboard = StoryBoardPopup.ShowStoyBoardEnd(
+            StoryBoardPopup storyboard = StoryBoardPopup.ShowStoyBoardEnd(
                 "Assets/Preloads/Texture/storyboardend/2.png",
                 "Assets/Preloads/Texture/storyboardend/text.png",
                 "storyboardend/2",
@@ -202,8 +202,8 @@ public class FoodManager : GamePageManager
             );
             // Cleared after the first close so a second OnModuleEnd in this scene goes straight to
             // the present popup or map.
-            m_storyboard.keepWindowsOnClose = true;
-            m_storyboard.onCloseEvent.AddListener(delegate ()
+            storyboard.keepWindowsOnClose = true;
+            storyboard.onCloseEvent.AddListener(delegate ()
             {
                 showStoryBoardEnd = false;
                 OnShowLevelComplete();

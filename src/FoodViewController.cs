@@ -288,19 +288,19 @@ public class FoodViewController : BaseView
 
         //Animation
         Sequence seq = DOTween.Sequence();
-        Transform colliderDrink = tool.currentCollider.transform;
+        Transform dropCollider = tool.currentCollider.transform;
         // The four child points are an optional path; with fewer than four children the item moves
         // straight to the drop point.
-        if (colliderDrink.childCount >= 4)
+        if (dropCollider.childCount >= 4)
         {
-            seq.Append(target.DOMove(colliderDrink.GetChild(0).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(1).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(2).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(3).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(0).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(1).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(2).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(3).position, 0.4f));
         }
         // Ends at the collider plus the drag offset, so the item lines up with the trigger as it
         // did while dragged.
-        seq.Append(target.DOMove(colliderDrink.position + tool.drager.orginToTriggerOffset, 0.5f));
+        seq.Append(target.DOMove(dropCollider.position + tool.drager.orginToTriggerOffset, 0.5f));
 
         //Events
         seq.AppendCallback(delegate ()
@@ -330,8 +330,8 @@ public class FoodViewController : BaseView
         for (int i = 0; i < target.childCount; i++)
         {
             //展示需要的三明治
-            bool state = (i == index ? true : false);
-            target.GetChild(i).gameObject.SetActive(state);
+            bool visible = i == index;
+            target.GetChild(i).gameObject.SetActive(visible);
         }
     }
     IEnumerator OnHandleSanMingZhi(Transform target, System.Action callback = null)
@@ -419,16 +419,16 @@ public class FoodViewController : BaseView
 
         //Animation
         Sequence seq = DOTween.Sequence();
-        Transform colliderDrink = tool.currentCollider.transform;
+        Transform dropCollider = tool.currentCollider.transform;
         // The same optional four-point path as for the sandwich.
-        if (colliderDrink.childCount >= 4)
+        if (dropCollider.childCount >= 4)
         {
-            seq.Append(target.DOMove(colliderDrink.GetChild(0).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(1).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(2).position, 0.4f));
-            seq.Append(target.DOMove(colliderDrink.GetChild(3).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(0).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(1).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(2).position, 0.4f));
+            seq.Append(target.DOMove(dropCollider.GetChild(3).position, 0.4f));
         }
-        seq.Append(target.DOMove(colliderDrink.position + tool.drager.orginToTriggerOffset, 0.5f));
+        seq.Append(target.DOMove(dropCollider.position + tool.drager.orginToTriggerOffset, 0.5f));
 
         //Events
         seq.AppendCallback(delegate ()

@@ -124,14 +124,14 @@ public abstract class GamePageManager : BasePageManager {
         // destroyed after 5 seconds. Its final position is set below, like the shared one.
         if (isNew) {
             GameObject o = ps.gameObject;
-            GameObject destNews = GameObject.Instantiate(o, o.transform.position, o.transform.rotation) as GameObject;
-            destNews.transform.position = o.transform.position;
-            destNews.transform.localScale = o.transform.localScale;
-            destNews.transform.rotation = o.transform.rotation;
-            destNews.transform.position = Vector3.one * 1024;
-            destNews.transform.SetParent(ps.transform.parent);
-            ps = destNews.GetComponent<ParticleSystem>();
-            GameObject.Destroy(destNews, 5f);
+            GameObject clone = GameObject.Instantiate(o, o.transform.position, o.transform.rotation);
+            clone.transform.position = o.transform.position;
+            clone.transform.localScale = o.transform.localScale;
+            clone.transform.rotation = o.transform.rotation;
+            clone.transform.position = Vector3.one * 1024;
+            clone.transform.SetParent(ps.transform.parent);
+            ps = clone.GetComponent<ParticleSystem>();
+            GameObject.Destroy(clone, 5f);
         }
         ps.transform.position = postion;
         ps.Play();

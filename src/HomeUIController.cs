@@ -50,12 +50,12 @@ public class HomeUIController : BaseLayerWidget
         kitMenu.gameObject.SetActive(true);
         kitMenu.StartItemStepIn(0.5f);
         yield return new WaitForSeconds(1f);
-        ActionKit stepM = btnPlay.GetComponent<ActionKit>();
-        stepM.MoveIn();
-        yield return new WaitForSeconds(stepM.duration);
-        stepM.easeIn = Ease.Linear;
-        stepM.easeOut = Ease.Linear;
-        stepM.ScaleLoop(1f,1.2f,0.5f);
+        ActionKit playKit = btnPlay.GetComponent<ActionKit>();
+        playKit.MoveIn();
+        yield return new WaitForSeconds(playKit.duration);
+        playKit.easeIn = Ease.Linear;
+        playKit.easeOut = Ease.Linear;
+        playKit.ScaleLoop(1f,1.2f,0.5f);
         yield return null;
     }
 

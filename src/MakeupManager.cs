@@ -189,13 +189,13 @@ public class MakeupManager : GamePageManager
             GameObject model = viewController.GetModel();
             // The styled model is moved under the storyboard's "after" child; its Mask and Image
             // are turned off so the model is not clipped or hidden.
-            Transform beforeTrans = storyBoardEnd.bg.transform.Find("after");
-            if (null != beforeTrans)
+            Transform afterTrans = storyBoardEnd.bg.transform.Find("after");
+            if (null != afterTrans)
             {
-                beforeTrans.GetComponent<Mask>().enabled = false;
-                beforeTrans.GetComponent<Image>().enabled = false;
+                afterTrans.GetComponent<Mask>().enabled = false;
+                afterTrans.GetComponent<Image>().enabled = false;
                 Transform mt = model.transform;
-                mt.SetParent(beforeTrans);
+                mt.SetParent(afterTrans);
                 mt.localPosition = new Vector3(-12f, 19f, 0f);
                 // Fixed offset and scale fit the model into the storyboard frame.
                 mt.localScale = Vector3.one * 36.5f;

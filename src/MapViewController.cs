@@ -9,7 +9,7 @@ using GalneTor;
 /// marker between levels before zooming in and loading one.
 /// </summary>
 public class MapViewController : MonoBehaviour {
-    private MapManager SceneManager;
+    private MapManager Manager;
 	public Transform container;
     public Transform roadLvs;
 	public Sprite mapStatusGray;
@@ -41,7 +41,7 @@ public class MapViewController : MonoBehaviour {
 
     void Awake()
     {
-        SceneManager = MapManager.Instance;
+        Manager = MapManager.Instance;
         InitRoadLvs();
     }
 
@@ -120,8 +120,8 @@ public class MapViewController : MonoBehaviour {
 	        item.GetComponent<SpriteRenderer>().sprite = mapStatusUnlocked;
             item.GetComponent<Collider2D>().enabled = true;
 
-            SceneManager.togetherParticle.transform.position = item.GetChild(0).position;
-            SceneManager.togetherParticle.Play();
+            Manager.togetherParticle.transform.position = item.GetChild(0).position;
+            Manager.togetherParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
 		}
 
@@ -140,8 +140,8 @@ public class MapViewController : MonoBehaviour {
         AudioManager.Instance.PlaySoundEffect("UI/hd_fx_sys_itemplus");
 		m_NextLv = int.Parse(evt.pointerOnObject.name.Substring(1));
 
-        SceneManager.togetherParticle.transform.position = evt.pointerOnObject.transform.GetChild(0).position;
-        SceneManager.togetherParticle.Play();
+        Manager.togetherParticle.transform.position = evt.pointerOnObject.transform.GetChild(0).position;
+        Manager.togetherParticle.Play();
 
 		Sequence seq = DOTween.Sequence();
 		Vector3 oldScale = new Vector3(lvItemScale, lvItemScale, 1.0f);

@@ -38,15 +38,15 @@ public class MoreGameAnim : MonoBehaviour {
 	}
 
     private bool IsInputHitMoregame() {
-        bool flag = false;
+        bool isHit = false;
         // A zero-direction raycast tests only the tapped point.
         Vector3 touch = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         RaycastHit2D[] hits = Physics2D.RaycastAll(touch, Vector2.zero, 0, LayerMask.NameToLayer("Everything"));
         for(int i = 0; i < hits.Length; i++) {
             if(hits[i] && hits[i].collider.gameObject == gameObject) {
-                flag = true;
+                isHit = true;
             }
         }
-        return flag;
+        return isHit;
     }
 }

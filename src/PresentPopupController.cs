@@ -73,21 +73,21 @@ public class PresentPopupController : BasePopUp
         itemLight.localPosition = img.transform.localPosition;
         reward.rectTransform.anchoredPosition = img.rectTransform.anchoredPosition;
         // Integer Random.Range excludes the max, so with two formats this yields 0 or 1.
-        int randomI = UnityEngine.Random.Range(0, awardsFormat.Length);
-        if(randomI == awardsFormat.Length)
+        int awardIndex = UnityEngine.Random.Range(0, awardsFormat.Length);
+        if(awardIndex == awardsFormat.Length)
         {
-            randomI = awardsFormat.Length - 1;
+            awardIndex = awardsFormat.Length - 1;
         }
-        string imgFormat = awardsFormat[randomI];
-        var maxCount = maxIconCounts[randomI];
+        string imgFormat = awardsFormat[awardIndex];
+        var maxCount = maxIconCounts[awardIndex];
         // Integer range with max+1 gives 1..maxCount inclusive, e.g. 1..5 for decorations, 1..6
         // for stickers.
-        int midx = UnityEngine.Random.Range(1, maxCount+1);
-        if(midx > maxCount)
+        int iconNumber = UnityEngine.Random.Range(1, maxCount+1);
+        if(iconNumber > maxCount)
         {
-            midx = maxCount;
+            iconNumber = maxCount;
         }
-        string resPath = string.Format(imgFormat, midx);
+        string resPath = string.Format(imgFormat, iconNumber);
         Sprite sp = Resources.Load<Sprite>(resPath);
         reward.sprite = sp;
         reward.SetNativeSize();

@@ -62,22 +62,22 @@ public class StoryBoardPopup : BasePopUp
         }
     }
 
-    public static StoryBoardPopup ShowStoyBoard(string bgurl, string txtInfoUrl, string sounds, float soundTime )
+    public static StoryBoardPopup ShowStoyBoard(string bgurl, string txtInfoUrl, string sound, float soundTime )
     {
         var popup = StoryBoardPopup.Show<StoryBoardPopup>("StoryBoardPopup");
         popup.bgUrl = bgurl;
         popup.txtInfoUrl = txtInfoUrl;
-        popup.sound = sounds;
+        popup.sound = sound;
         popup.soundTime = soundTime;
         return popup;
     }
 
-    public static StoryBoardPopup ShowStoyBoardEnd(string bgurl, string txtInfoUrl, string sounds, float soundTime )
+    public static StoryBoardPopup ShowStoyBoardEnd(string bgurl, string txtInfoUrl, string sound, float soundTime )
     {
         var popup = StoryBoardPopup.Show<StoryBoardPopup>("StoryBoardEndPopup");
         popup.bgUrl = bgurl;
         popup.txtInfoUrl = txtInfoUrl;
-        popup.sound = sounds;
+        popup.sound = sound;
         popup.soundTime = soundTime;
         return popup;
     }

@@ -49,7 +49,7 @@ public class TestManager : GamePageManager
     public void OnSceneEnd()
     {
         // Loads SceneLevel7 with a one second delay before switching.
-        var lo = Loading.Create("SceneLevel7");
-        lo.nextDelay = 1;
+        var loading = Loading.Create("SceneLevel7");
+        loading.nextDelay = 1;
     }
 }

@@ -42,14 +42,14 @@ public class TestViewController : BaseView
     {
         // Painting continues only after OnClick has set the flag; releasing the button ends the
         // stroke.
-        if (Input.GetMouseButton(0) && aaaa)
+        if (Input.GetMouseButton(0) && isPainting)
         {
             Debug.Log("aaaaaaa");
             painter.Drawing(Input.mousePosition);
         }
         else if (Input.GetMouseButtonUp(0))
         {
-            aaaa = false;
+            isPainting = false;
             painter.EndDraw();
             Debug.Log("bbbbb");
         }
@@ -57,18 +57,18 @@ public class TestViewController : BaseView
 
     public void OnClick()
     {
-        aaaa = true;
+        isPainting = true;
         Debug.Log("aaaaaaa" + Input.mousePosition);
         painter.Drawing(Input.mousePosition);
     }
 
     public void OnEnd()
     {
-        aaaa = false;
+        isPainting = false;
         Debug.Log("bbbbb" + Input.mousePosition);
     }
 
-    private bool aaaa = false;
+    private bool isPainting = false;
 
     private IEnumerator Start()
     {
@@ -177,11 +177,11 @@ public class TestViewController : BaseView
     public void OnDotweenPath()
     {
         index++;
-        var temp = new GameObject("h" + index);
-        temp.transform.position = path.transform.position;
-        temp.transform.localRotation = Quaternion.identity;
-        temp.transform.localScale = Vector3.one;
-        temp.transform.SetParent(pathHeart);
+        var marker = new GameObject("h" + index);
+        marker.transform.position = path.transform.position;
+        marker.transform.localRotation = Quaternion.identity;
+        marker.transform.localScale = Vector3.one;
+        marker.transform.SetParent(pathHeart);
         Debug.Log("aaaaa , " + path.transform.position + path.transform.localPosition);
     }
 }

@@ -133,11 +133,11 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler {
         m_lockImg = null;
     }
 
-    private void OnToggleChange(bool flag) {
+    private void OnToggleChange(bool isOn) {
         // Fires only on a change to on, not when turning off or setting on again.
-        if (flag && m_tg_default != flag) {
+        if (isOn && m_tg_default != isOn) {
             onClickEvent.Invoke();
         }
-        m_tg_default = flag;
+        m_tg_default = isOn;
     }
 }

@@ -48,9 +48,9 @@ namespace GalneTor
             Vector2 offset = Vector2.zero;
             Vector2 findAnchor = AnchorPoint.CENTEN;
             Vector2 anchor = AnchorPoint.GetAnchor(loc);
-            var sizeDetlaX = trans.sizeDelta.x * trans.localScale.x;
+            var sizeDeltaX = trans.sizeDelta.x * trans.localScale.x;
             var sizeDeltaY = trans.sizeDelta.y * trans.localScale.y;
-            offset.x = sizeDetlaX * (findAnchor.x - anchor.x);
+            offset.x = sizeDeltaX * (findAnchor.x - anchor.x);
             offset.y = sizeDeltaY * (findAnchor.y - anchor.y);
             return offset;
         }

@@ -27,7 +27,7 @@ namespace GalneTor
         /// Holds the real time a drag began, so that OnEndDrag can measure how long the drag
         /// lasted.
         /// </summary>
-        private float durationTime;
+        private float dragStartTime;
         public delegate bool ClickItemHandler(GameObject item, int index);
         ToolIconButton button;
 
@@ -287,17 +287,17 @@ namespace GalneTor
                 }
 
                 //调整Content大小
-                RectTransform rtContent = layoutGroup.GetComponent<RectTransform>();
+                RectTransform rtLayout = layoutGroup.GetComponent<RectTransform>();
                 Vector2 size = data.template.GetComponent<RectTransform>().sizeDelta;
                 if (scroll.vertical)
                 {
                     // The size is worked out from the template size and the current child count.
                     // For example, 3 items of height 100 with spacing 10 give (100+10)*3-10 = 320.
-                    rtContent.sizeDelta = new Vector2(size.x, (size.y + data.itemSpace) * rtContent.transform.childCount - data.itemSpace);
+                    rtLayout.sizeDelta = new Vector2(size.x, (size.y + data.itemSpace) * rtLayout.transform.childCount - data.itemSpace);
                 }
                 else
                 {
-                    rtContent.sizeDelta = new Vector2((size.x + data.itemSpace) * rtContent.transform.childCount - data.itemSpace, size.y);
+                    rtLayout.sizeDelta = new Vector2((size.x + data.itemSpace) * rtLayout.transform.childCount - data.itemSpace, size.y);
                 }
             }
             else
@@ -389,7 +389,7 @@ namespace GalneTor
         {
             if (null == layoutGroup) { return; }
 
-            RectTransform rtBg = layoutGroup.GetComponent<RectTransform>();
+            RectTransform rtLayout = layoutGroup.GetComponent<RectTransform>();
             if (setup)
             {
                 layoutGroup.gameObject.SetActive(false);
@@ -397,17 +397,17 @@ namespace GalneTor
                 {
                     // Moves the group up by its full height, or left by its full width, so it
                     // starts out of view.
-                    rtBg.anchoredPosition = new Vector2(0, rtBg.sizeDelta.y * 1f);
+                    rtLayout.anchoredPosition = new Vector2(0, rtLayout.sizeDelta.y * 1f);
                 }
                 else
                 {
-                    rtBg.anchoredPosition = new Vector2(-rtBg.sizeDelta.x * 1f, 0);
+                    rtLayout.anchoredPosition = new Vector2(-rtLayout.sizeDelta.x * 1f, 0);
                 }
             }
             else
             {
                 layoutGroup.gameObject.SetActive(true);
-                rtBg.anchoredPosition = Vector2.zero;
+                rtLayout.anchoredPosition = Vector2.zero;
             }
         }
 
@@ -415,19 +415,19 @@ namespace GalneTor
         {
             if (null == layoutGroup) { return; }
 
-            RectTransform rtBg = layoutGroup.GetComponent<RectTransform>();
+            RectTransform rtLayout = layoutGroup.GetComponent<RectTransform>();
             // Kills any slide still running so two tweens never fight over the position.
-            rtBg.DOKill(false);
+            rtLayout.DOKill(false);
             if (scroll.vertical)
             {
-                rtBg.DOAnchorPosY(0, duration).SetDelay(delay).OnStart(() =>
+                rtLayout.DOAnchorPosY(0, duration).SetDelay(delay).OnStart(() =>
                 {
                     layoutGroup.gameObject.SetActive(true);
                 }).SetEase(Ease.InOutSine);
             }
             else
             {
-                rtBg.DOAnchorPosX(0, duration).SetDelay(delay).OnStart(() =>
+                rtLayout.DOAnchorPosX(0, duration).SetDelay(delay).OnStart(() =>
                 {
                     layoutGroup.gameObject.SetActive(true);
                 }).SetEase(Ease.InOutSine);
@@ -443,12 +443,12 @@ namespace GalneTor
             {
                 button = eventData.pointerPress.GetComponent<ToolIconButton>();
             }
-            durationTime = Time.realtimeSinceStartup;
+            dragStartTime = Time.realtimeSinceStartup;
         }
 
         public void OnEndDrag(PointerEventData eventData)
         {
-            float duration = Time.realtimeSinceStartup - durationTime;
+            float duration = Time.realtimeSinceStartup - dragStartTime;
 
             // Drags under 0.1 s count as a tap if they stay within the distance limit, or if the
             // sideways movement across the scroll axis is under 2.5 times that limit (for example
@@ -497,7 +497,7 @@ namespace GalneTor
                 scroll.horizontal = true;
             }
 
-            durationTime = Time.realtimeSinceStartup;
+            dragStartTime = Time.realtimeSinceStartup;
         }
 
         public void OnDrag(PointerEventData eventData)

@@ -13,7 +13,7 @@ public class SpriteRotatable : MonoBehaviour {
     public Transform target;
     private Collider2D m_col;
     private bool m_isDown;
-    private float m_touchTimeDelta;
+    private float m_touchStartTime;
     private Vector3 posMoved;
     private bool checkOnUGUI = true;
 
@@ -46,7 +46,7 @@ public class SpriteRotatable : MonoBehaviour {
 			if (cols != null && cols.Length > 0 && cols[0] == m_col)
 			{
 				m_isDown = true;
-				m_touchTimeDelta = Time.realtimeSinceStartup;
+				m_touchStartTime = Time.realtimeSinceStartup;
 				posMoved = Input.mousePosition;
 				OnTouchBegan();
 			}
@@ -62,7 +62,7 @@ public class SpriteRotatable : MonoBehaviour {
         if (m_isDown && Input.GetMouseButtonUp(0))
         {
             // Release within 0.5 seconds over the same collider also counts as a click.
-            if (Time.realtimeSinceStartup - m_touchTimeDelta < 0.5f)
+            if (Time.realtimeSinceStartup - m_touchStartTime < 0.5f)
             {
                 Collider2D[] cols = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), layerMask);
                 if (cols != null && cols.Length > 0 && cols[0] == m_col)

@@ -15,7 +15,7 @@ public class SpriteScaleable : MonoBehaviour {
     public Transform[] keepScaleItems;
     private Collider2D m_col;
     private bool m_isDown;
-    private float m_touchTimeDelta;
+    private float m_touchStartTime;
     private Vector3 posMoved;
     private bool checkOnUGUI = true;
 
@@ -46,7 +46,7 @@ public class SpriteScaleable : MonoBehaviour {
 			if (cols != null && cols.Length > 0 && cols[0] == m_col)
 			{
 				m_isDown = true;
-				m_touchTimeDelta = Time.realtimeSinceStartup;
+				m_touchStartTime = Time.realtimeSinceStartup;
 				posMoved = Input.mousePosition;
 				OnTouchBegan();
 			}
@@ -62,7 +62,7 @@ public class SpriteScaleable : MonoBehaviour {
 		}
         if (m_isDown && Input.GetMouseButtonUp(0))
         {
-            if (Time.realtimeSinceStartup - m_touchTimeDelta < 0.5f)
+            if (Time.realtimeSinceStartup - m_touchStartTime < 0.5f)
             {
                 Collider2D[] cols = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(Input.mousePosition), layerMask);
                 if (cols != null && cols.Length > 0 && cols[0] == m_col)
@@ -112,22 +112,22 @@ public class SpriteScaleable : MonoBehaviour {
         Vector3 posTarget = rayCastCamera.WorldToScreenPoint(target.position);
         // The world-space offset is added to screen pixels here, which mixes units unless the
         // camera maps one world unit to about one pixel.
-        Vector2 vect2D1 = (Vector2)posMoved + (Vector2)posTouchOffset -  (Vector2)posTarget;
-        Vector2 vect2D2 = (Vector2)Input.mousePosition + (Vector2)posTouchOffset - (Vector2)posTarget;
+        Vector2 prevOffset = (Vector2)posMoved + (Vector2)posTouchOffset -  (Vector2)posTarget;
+        Vector2 curOffset = (Vector2)Input.mousePosition + (Vector2)posTouchOffset - (Vector2)posTarget;
         //计算出缩放大小
-        float dis1 = vect2D1.magnitude;
-        float dis2 =  vect2D2.magnitude;
+        float prevDistance = prevOffset.magnitude;
+        float curDistance =  curOffset.magnitude;
         float scaleFactor = 1;
         // Guards the division when the previous point sits on the centre; the factor then stays 1.
-        if (Mathf.Abs(dis1) > 0.000001f)
+        if (Mathf.Abs(prevDistance) > 0.000001f)
         {
             // Ratio of new to previous distance from the centre. Example: 120 over 100 grows the
             // sprite by 1.2.
-            scaleFactor = dis2 / dis1;
+            scaleFactor = curDistance / prevDistance;
         }
 
         //鼠标的位置和中心点位置连线
-        float angleBetMouseAndCenter = VectorAngle(vect2D1, Vector2.right);
+        float angleBetMouseAndCenter = VectorAngle(prevOffset, Vector2.right);
         //图片自身的角度
         float angleTarget = target.localEulerAngles.z;
         //角度处理，可能是负值导致缩放出现问题

@@ -321,8 +321,8 @@ namespace GalneTor
             // Iterates backwards so destroying a child does not shift indexes still to visit.
             for (int i = transform.childCount - 1; i >= 0; i--)
             {
-                Transform T = transform.GetChild(i);
-                if (T.tag == SUB_TARGET_NODE)
+                Transform child = transform.GetChild(i);
+                if (child.tag == SUB_TARGET_NODE)
                 {
                     DestroyImmediate(transform.GetChild(i).gameObject, false);
                     if (removeSubNodeOneByOne)
