@@ -170,7 +170,7 @@ namespace GalneTor
             if (null != sp)
             {
                 //添加子物体
-                var item = Transform.Instantiate(data.template) as Transform;
+                var item = Transform.Instantiate(data.template);
                 item.name = "Item_" + sp.name;
 
                 Image image = item.Find(data.iconName).GetComponent<Image>();
@@ -197,13 +197,13 @@ namespace GalneTor
                 else if (data.maxIconWidth > 0)
                 {
                     RectTransform rt = image.GetComponent<RectTransform>();
-                    float rate = data.maxIconWidth / (float)rt.sizeDelta.x;
+                    float rate = data.maxIconWidth / rt.sizeDelta.x;
                     rt.sizeDelta = new Vector2(data.maxIconWidth, rt.sizeDelta.y * rate);
                 }
                 else if (data.maxIconHeight > 0)
                 {
                     RectTransform rt = image.GetComponent<RectTransform>();
-                    float rate = data.maxIconHeight / (float)rt.sizeDelta.y;
+                    float rate = data.maxIconHeight / rt.sizeDelta.y;
                     rt.sizeDelta = new Vector2(rt.sizeDelta.x * rate, data.maxIconHeight);
                 }
 

@@ -185,7 +185,7 @@ namespace GalneTor
 				Image im = null;
 				if(null != template)
 				{
-					GameObject subObj = Instantiate(template) as GameObject;
+					GameObject subObj = Instantiate(template);
 					sr = subObj.GetComponent<SpriteRenderer>();
 					subObj.tag = SUB_TARGET_NODE;
 					subObj.transform.SetParent(transform);
