@@ -297,7 +297,7 @@ public class BodyViewController : BaseView
     {
         for (int i = 0; i < layer.childCount; i++)
         {
-            var isActive = i == index ? true : false;
+            var isActive = i == index;
             layer.GetChild(i).gameObject.SetActive(isActive);
         }
     }
@@ -317,7 +317,7 @@ public class BodyViewController : BaseView
         ResetOriginalCount();
         foreach (Transform child in layerPanel)
         {
-            var isActive = strName == child.name ? true : false;
+            var isActive = strName == child.name;
             child.gameObject.SetActive(isActive);
         }
     }
@@ -350,8 +350,7 @@ public class BodyViewController : BaseView
         {
             ActionKit.RunDelay(() =>
             {
-                string[] strArr = new[] { "lv1/6", "lv1/7", "lv1/8" };
-                GamePageManager.gamePageInstance.SetSounds(strArr);
+                GamePageManager.gamePageInstance.SetSounds(new[] { "lv1/6", "lv1/7", "lv1/8" });
                 GamePageManager.gamePageInstance.PlayRandomSound();
             }, 1f);
         }
@@ -631,7 +630,6 @@ public class BodyViewController : BaseView
 
         colYaLingHengXian.gameObject.SetActive(false);
         AnimationState state = animPlayer.animation.GetState(strYaLing);
-        AnimationData ad = state.animationData;
         // A release only counts between 0.4 s and 0.8 s into the lift animation. The inner band
         // from 0.6 s to 0.7 s scores "perfect", and the rest of the band scores "good".
         if (state.currentTime >= 0.4f && state.currentTime <= 0.8f)
@@ -706,7 +704,6 @@ public class BodyViewController : BaseView
         }
 
         AnimationState state = animPlayer.animation.GetState(strYaLing);
-        AnimationData ad = state.animationData;
         
         if (state.currentTime >= 0.4f && state.currentTime <= 0.8f)
         {
@@ -764,7 +761,6 @@ public class BodyViewController : BaseView
         }
         maxHoving = true;
         AnimationState state = animPlayer.animation.GetState(strYaLing);
-        AnimationData ad = state.animationData;
         
         if (seqHoving != null)
         {

@@ -178,7 +178,7 @@ public class ExerciseViewController : BaseView
     {
         for (int i = 0; i < layer.childCount; i++)
         {
-            bool visible = i == index ? true : false;
+            bool visible = i == index;
             layer.GetChild(i).gameObject.SetActive(visible);
         }
     }
@@ -239,7 +239,7 @@ public class ExerciseViewController : BaseView
         //item
         for (int i=0;i< tranTipsPanel.childCount; i++)
         {
-            bool visible = i + 1 == indexDrop ? true : false;
+            bool visible = i + 1 == indexDrop;
             Transform item = tranTipsPanel.GetChild(i);
             item.gameObject.SetActive(visible);
             if (visible)

@@ -139,9 +139,7 @@ public class EyeShadowPopupController : BasePopUp
     public void OnUpdateDecotations()
     {
         if (decorationContainer.childCount <= 0) return;
-        var node = decorationContainer.GetComponent<TargetNode>();
         Transform newTf = decorationContainer.GetChild(decorationContainer.childCount - 1);
-        BoxCollider2D coll = newTf.gameObject.GetComponent<BoxCollider2D>();
         SpriteDrag drag = newTf.gameObject.GetComponent<SpriteDrag>();
         drag.OnEndDragAction -= OnEndDragDecoration;
         drag.OnEndDragAction += OnEndDragDecoration;
@@ -193,8 +191,7 @@ public class EyeShadowPopupController : BasePopUp
             item.enabled = false;
             item.rayCastCamera = null;
         }
-        SpriteRenderer[] arr = layerEyeShadow.GetComponentsInChildren<SpriteRenderer>();
-        foreach (var item in arr)
+        foreach (var item in layerEyeShadow.GetComponentsInChildren<SpriteRenderer>())
             item.sortingLayerName = "Default";
         painter.sortingLayerName = "Default";
         GameData.Instance.RetainObject(layerEyeShadow, ModelInfo.CLONE_LAYER_LIPSTICK);

@@ -98,7 +98,6 @@ public class MakeupViewController : BaseView
             rd.sortingOrder += 95;
         }
         RenderTexturePainter[] rtps = model.GetComponentsInChildren<RenderTexturePainter>();
-        RenderTexturePainter[] rtpsMdoel = layerModel.GetComponentsInChildren<RenderTexturePainter>();
         foreach (RenderTexturePainter rtp in rtps)
         {
             rtp.sortingLayerName = "UI";
@@ -471,7 +470,7 @@ public class MakeupViewController : BaseView
         for (int i = 0; i < tranChunMaoTiePanel.childCount; ++i)
         {
             // Only the child at index is shown; any index past the last child hides them all.
-            bool visible = i == index ? true : false;
+            bool visible = i == index;
             Transform child = tranChunMaoTiePanel.GetChild(i);
             child.gameObject.SetActive(visible);
         }

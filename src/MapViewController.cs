@@ -202,7 +202,7 @@ public class MapViewController : MonoBehaviour {
     /// Levels 1 and 2 show the fat model; level 3 and above show the thin one.
     /// </summary>
     void UpdateModelState(int level) {
-        bool isThin = (level > 2) ? true : false;
+        bool isThin = level > 2;
         thinModel.SetActive(isThin);
         fatModel.SetActive(!isThin);
     }

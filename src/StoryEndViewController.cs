@@ -35,7 +35,7 @@ public class StoryEndViewController : BaseView
             if (GameData.SharedData.ContainsKey(FINISHSTORY))
             {
                 int isFinished = (int)GameData.SharedData[FINISHSTORY];
-                canShowSkip = (isFinished == 1) ? true : false;
+                canShowSkip = isFinished == 1;
             }
         }
         // The button always starts hidden; ShowSkip decides later whether it appears at all.

@@ -34,7 +34,7 @@ public class StoryViewController : BaseView {
         } else {
             if (GameData.SharedData.ContainsKey(FINISHSTORY)) {
                 int state = (int)GameData.SharedData[FINISHSTORY];
-                canShowSkip = (state == 1) ? true : false;
+                canShowSkip = state == 1;
             }
         }
 

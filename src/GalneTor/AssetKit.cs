@@ -44,8 +44,7 @@ namespace GalneTor
 
         public static Sprite[] LoadSprites(string atlasPath)
         {
-            Sprite[] s = Resources.LoadAll<Sprite>(atlasPath);
-            return s;
+            return Resources.LoadAll<Sprite>(atlasPath);
         }
 
         /// <summary>
@@ -69,19 +68,18 @@ namespace GalneTor
 
         public static Texture2D[] LoadTextures(string atlasPath)
         {
-            Texture2D[] textures = Resources.LoadAll(atlasPath, typeof(Texture2D)).Cast<Texture2D>().ToArray();
-            return textures;
+            return Resources.LoadAll(atlasPath, typeof(Texture2D)).Cast<Texture2D>().ToArray();
         }
 
         public static Texture2D GetTexture(Texture2D[] textures, string name)
         {
             if(null == textures) { return null; }
 
-            foreach (Texture2D s in textures)
+            foreach (Texture2D texture in textures)
             {
-                if (s.name == name)
+                if (texture.name == name)
                 {
-                    return s;
+                    return texture;
                 }
             }
 

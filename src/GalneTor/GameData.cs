@@ -116,8 +116,7 @@ namespace GalneTor {
         /// Example: frame name "Fun", version 2 and module "Map" give "Fun2_Map".
         /// </summary>
         public string GetModuleName(string moduleName) {
-            string name = frame.Name.ToString() + frame.Version.ToString() + "_" + moduleName;
-            return name;
+            return frame.Name.ToString() + frame.Version.ToString() + "_" + moduleName;
         }
 
         public GameObject GetObject(string key) {

@@ -31,16 +31,14 @@ namespace GalneTor {
             if (index == -1) {
                 index = this.index;
             }
-            string image = string.Format(imgFormat, index);
-            return image;
+            return string.Format(imgFormat, index);
         }
 
         public string GetIcon(int index = -1) {
             if (index == -1) {
                 index = this.index;
             }
-            string icon = string.Format(iconFormat, index);
-            return icon;
+            return string.Format(iconFormat, index);
         }
 
         /// <summary>

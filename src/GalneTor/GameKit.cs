@@ -12,8 +12,7 @@ namespace GalneTor
         {
             get
             {
-                bool isEdior = Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor;
-                return isEdior;
+                return Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor;
             }
         }
         //-----------------------------------------------

@@ -14,7 +14,7 @@ public class MusicItem : MonoBehaviour
 		// The stored "audio" value is inverted: 1 (the default) means sound on, and the toggle
 		// shows on only when sound is muted (0).
 		int audioSetting = PlayerPrefs.GetInt ("audio", 1);
-		this.GetComponent<Toggle> ().isOn = audioSetting == 0 ? true : false;
+		this.GetComponent<Toggle> ().isOn = audioSetting == 0;
 		this.GetComponent<Toggle> ().onValueChanged.AddListener (OnAudioChange);
 	}
 
