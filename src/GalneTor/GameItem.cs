@@ -13,10 +13,10 @@ namespace GalneTor {
         private ItemData item;
         private GameObject[] bindingNodes;
         private bool defaultShow;
-        private int defaultIndex = -1;
+        private int defaultIndex = INDEX_UNSET;
 
         /// <summary>
-        /// Call Init before Reset, or Reset sets the index to -1 and show to false.
+        /// Call Init before Reset, or Reset sets the index to INDEX_UNSET and show to false.
         /// </summary>
         public void Init() {
             defaultIndex = index;
@@ -24,18 +24,18 @@ namespace GalneTor {
         }
 
         /// <summary>
-        /// -1, the same value as INDEX_UNSET, means use the current index. Example: format
+        /// INDEX_UNSET means use the current index. Example: format
         /// "img_{0}" with index 3 gives "img_3".
         /// </summary>
-        public string GetImage(int index = -1) {
-            if (index == -1) {
+        public string GetImage(int index = INDEX_UNSET) {
+            if (index == INDEX_UNSET) {
                 index = this.index;
             }
             return string.Format(imgFormat, index);
         }
 
-        public string GetIcon(int index = -1) {
-            if (index == -1) {
+        public string GetIcon(int index = INDEX_UNSET) {
+            if (index == INDEX_UNSET) {
                 index = this.index;
             }
             return string.Format(iconFormat, index);

@@ -156,16 +156,16 @@ namespace GalneTor
         }
 
         /// <summary>
-        /// Index 1024 marks the reset item. Any other index asks the target node for an icon. A
-        /// null sprite means the list has ended, and this call then finishes layout and plays the
-        /// slide-in instead of adding an item.
+        /// Index TargetNode.INDEX_RESET marks the reset item. Any other index asks the target node
+        /// for an icon. A null sprite means the list has ended, and this call then finishes layout
+        /// and plays the slide-in instead of adding an item.
         /// </summary>
         void AddItem(SidebarData data, int index, ClickItemHandler clickCallback = null, Action finishCallback = null)
         {
             var targetNode = data.targetNode;
             //取图标
             Sprite sp = null;
-            if (index == 1024) { sp = data.spriteReset; } else { sp = targetNode.GetIcon(index); }
+            if (index == TargetNode.INDEX_RESET) { sp = data.spriteReset; } else { sp = targetNode.GetIcon(index); }
 
             if (null != sp)
             {
@@ -254,7 +254,7 @@ namespace GalneTor
                     btn.id = data.iconListName + targetNode.name + "_" + item.name;
                     btn.onClickEvent.AddListener(() =>
                     {
-                        if (index != 1024)
+                        if (index != TargetNode.INDEX_RESET)
                         {
                             if (!string.IsNullOrEmpty(data.effectOnClickSidebar))
                             {
@@ -367,7 +367,7 @@ namespace GalneTor
                 // finishCallback and the slide-in run only on the AddItem call whose index has no
                 // sprite. That is normally the call made after the loop, so they never run if
                 // every index returns an icon.
-                AddItem(data, 1024, clickCallback, finishCallback);
+                AddItem(data, TargetNode.INDEX_RESET, clickCallback, finishCallback);
             }
 
             // The loop walks listIcon.Length indices starting at startIndex. The extra call after

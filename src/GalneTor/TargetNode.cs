@@ -43,7 +43,7 @@ namespace GalneTor
         private Sprite[] m_listIcon;
 
         /// <summary>
-        /// Constant for a reset index; none of the methods in this file read it.
+        /// The index of a sidebar's reset item (SidebarKit); none of the methods in this file read it.
         /// </summary>
         public const int INDEX_RESET = 1024;
         private int _index = 0;
